@@ -1,0 +1,43 @@
+using UnityEngine;
+using PathologicalGames;
+using DarkTonic.MasterAudio;
+
+namespace DraraVan
+{
+
+    public class JerichoMissileLauncher : AutomaticFirearm
+    {
+        public override bool IsAvailable()
+        {
+            // Only fires at a locked target at least 250 units away.
+            return this.aimControl != null && this.aimControl.Target != null && this.aimControl.TargetDistance >= 250f;
+        }
+
+        public override void Fire(float deltaTime)
+        {
+            Vector3 beginPosition = this.muzzle.position + this.muzzle.forward * deltaTime * this.attachment.Spec.BulletSpeed;
+            var missile = PoolManager.Pools["FX"].Spawn(this.BulletProjectile, beginPosition, this.muzzle.rotation);
+            MasterAudio.PlaySound3DAtVector3AndForget(this.Name, this.muzzle.position);
+
+            var jericho = missile.GetComponent<JerichoMissile>();
+            JerichoMissile.SettingPack p = jericho.Settings;
+            p.Velocity = this.attachment.Spec.BulletSpeed;
+            p.LifeTime = this.bulletLifeTime;
+            p.Weapon = this;
+            p.ImpactFX = this.ImpactFX.name;
+            p.Target = this.aimControl.Target;
+            p.Owner = this.Owner.gameObject;
+            p.ExplosionSFX = this.explosionSFXName;
+            p.DelayBulletDespawnTime = this.DelayBulletDespawnTime;
+           
+            jericho.Initialize();
+
+            // Splits a shot's damage over its sub-missiles, e.g. 4 sub-missiles each deal a
+            // quarter; set after Initialize because the count comes from it.
+            this.weaponDamageModifier = 1f / jericho.SubMissileCount;
+
+            var muzzleHelper = PoolManager.Pools["FX"].Spawn(this.MuzzleFX, this.muzzle.position, 
+                Quaternion.LookRotation(Quaternion.AngleAxis(jericho.LaunchAngle, -this.muzzle.right) * this.muzzle.forward));
+        }
+    }
+}

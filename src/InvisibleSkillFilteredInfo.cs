@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using Mech.Data;
+using UnityEngine;
+
+public class InvisibleSkillFilteredInfo : SkillFilteredInfoBase
+{
+	public SkillStat[] GetSkillStats(SkillDataSettings settings)
+	{
+		var imageProperties = new List<SkillStat>();
+		// A direct cast, so passing settings of another skill type throws InvalidCastException.
+		InvisibleSkillData targetSettings = (InvisibleSkillData)settings;
+
+		SkillStat durationStat = new SkillStat();
+		durationStat.Name = "DURATION";
+		durationStat.Value = targetSettings.Duration;
+		durationStat.Unit = "s";
+		// The icon is looked up by the lowercased name "duration".
+		durationStat.Icon = UIController.Instance.GetAttachmentPropertyIcon(durationStat.Name.ToLower());
+		durationStat.AddPositiveSymbol = false;
+		imageProperties.Add(durationStat);
+
+		return imageProperties.ToArray();
+	}
+}

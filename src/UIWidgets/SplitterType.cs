@@ -1,0 +1,18 @@
+namespace UIWidgets
+{
+    /// <summary>
+    /// Splitter type.
+    /// </summary>
+    public enum SplitterType
+    {
+        /// <summary>
+        /// Horizontal.
+        /// </summary>
+        Horizontal,
+
+        /// <summary>
+        /// Vertical.
+        /// </summary>
+        Vertical,
+    }
+}
