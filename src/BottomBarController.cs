@@ -253,7 +253,7 @@ public class BottomBarController : MonoBehaviour
                 upgradeVehicleBtnColor = upgradeVehicleBtn.GetComponent<SwitchColor>();
             }
             var isInMatchMaking = DraraVan.MatchmakingControl.Instance.MatchStatus !=
-                                  DraraVan.MatchStatus.Unmatched;
+                                  DraraVan.MatchmakingStatus.Idle;
             upgradeVehicleBtn.enabled = !isInMatchMaking;
             if (isInMatchMaking)
             {

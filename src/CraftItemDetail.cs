@@ -244,7 +244,7 @@ public class CraftItemDetail : MonoBehaviour
                 VehicleEnhanceProperty prop = attachment.VehicleEnhancement;
                 if (prop != null && prop.Enhancements.Length > 0)
                 {
-                    if (prop.Enhancements[0].Enhance == EnhanceType.Unknown && enhanceStat != null)
+                    if (prop.Enhancements[0].Enhance == EnhanceType.None && enhanceStat != null)
                     {
                         enhanceStat.gameObject.SetActive(false);
                         // Returns from InitDetail early; nothing after the enhance block depends
@@ -302,8 +302,8 @@ public class CraftItemDetail : MonoBehaviour
     {
         statOn.SetActive(isStatView);
         previewOn.SetActive(!isStatView);
-        statText.color = isStatView ? Color.white : Constants.Color.DarkTextColor;
-        previewText.color = !isStatView ? Color.white : Constants.Color.DarkTextColor;
+        statText.color = isStatView ? Color.white : IxsaNia.Constants.Color.DarkTextColor;
+        previewText.color = !isStatView ? Color.white : IxsaNia.Constants.Color.DarkTextColor;
     }
     void DisplayModel()
     {

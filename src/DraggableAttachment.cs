@@ -363,6 +363,6 @@ public class DraggableAttachment : MonoBehaviour, IDragHandler, IEventSystemHand
     protected bool IsWaitToBattle()
     {
         // True for any matchmaking status other than None.
-        return DraraVan.MatchmakingControl.Instance.MatchStatus != DraraVan.MatchmakingControl.MatchmakingStatus.None;
+        return DraraVan.MatchmakingControl.Instance.MatchStatus != DraraVan.MatchmakingStatus.Idle;
     }
 }

@@ -304,7 +304,7 @@ public class DraggingAttachment : DraggableAttachment
             // Tutorial
             if (TutorialController.Instance != null)
             {
-                if (TutorialController.Instance.GetCurrentTutorialName() == IxsaNia.TutorialChapter.UpgradeWeapon.ToString())
+                if (TutorialController.Instance.GetCurrentTutorialName() == TutorialChapter.UpgradeWeapon.ToString())
                 {
                     UIController.Instance.CallTutorialTrigger(false);
                 }

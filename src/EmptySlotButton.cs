@@ -61,7 +61,7 @@ public class EmptySlotButton : ConvertToScreenUI {
         if (slotPrice.Cost <= 0) {
             costText.text = strFree;
         } else {
-            costText.text = Constants.AmountToString(slotPrice.Cost);
+            costText.text = IxsaNia.Constants.AmountToString(slotPrice.Cost);
         }
     }
 
@@ -96,7 +96,7 @@ public class EmptySlotButton : ConvertToScreenUI {
         }
 
         // Any status other than NONE counts as busy.
-        if (status != MatchmakingStatus.NONE) {
+        if (status != MatchmakingStatus.Idle) {
             unLockBtnColor.SwitchOff();
             setupBtnColor.SwitchOff();
         } else {
@@ -126,7 +126,7 @@ public class EmptySlotButton : ConvertToScreenUI {
     }
 
     private void PurchaseSlot() {
-        if (MatchmakingControl.Instance.MatchStatus != MatchmakingStatus.NONE) {
+        if (MatchmakingControl.Instance.MatchStatus != MatchmakingStatus.Idle) {
             UIController.Instance.FadeOutModal.ShowWarningMsg("Unable to purchase slot while waiting for the battle");
             return;
         }
@@ -150,7 +150,7 @@ public class EmptySlotButton : ConvertToScreenUI {
     }
 
     private void SetupVehicle() {
-        if (MatchmakingControl.Instance.MatchStatus != MatchmakingStatus.NONE) {
+        if (MatchmakingControl.Instance.MatchStatus != MatchmakingStatus.Idle) {
             UIController.Instance.FadeOutModal.ShowWarningMsg("Unable to setup vehicle while waiting for the battle");
             return;
         }

@@ -89,9 +89,9 @@ public class EquippableGrids : MonoBehaviour
         {
             for (int j = 0; j < bYI; j++)
             {
-                // None cells get no image and no dictionary entry, so later lookups must check
+                // Inactive cells get no image and no dictionary entry, so later lookups must check
                 // ContainsKey.
-                if (gridState[i, j] == GridState.None)
+                if (gridState[i, j] == GridState.Inactive)
                 {
                     continue;
                 }
@@ -239,12 +239,12 @@ public class EquippableGrids : MonoBehaviour
     /// </summary>
     private void SetGridState(Image image, GridState state, bool ingnorePendingToUse = false)
     {
-        if (state == GridState.None)
+        if (state == GridState.Inactive)
         {
             image.gameObject.SetActive(false);
             return;
         }
-        // A cell hidden as None is shown again when it gets any other state.
+        // A cell hidden as Inactive is shown again when it gets any other state.
         if (image.gameObject.activeInHierarchy == false)
             image.gameObject.SetActive(true);
 

@@ -26,7 +26,7 @@ public class GSDataUtil
             // The asset is created from DataId first, then JsonData overwrites its fields, so
             // server values replace the asset defaults.
             playerMechs[i].Vehicle =
-                new VehicleDataAssetCreateRequest(playerVehicles[i].DataId, false).CreatedAsset as VehicleData;
+                new VehicleDataAssetCreateRequest(playerVehicles[i].DataId, false).CreatedAsset as MechVehicle;
             JsonConvert.PopulateObject(playerVehicles[i].JsonData, playerMechs[i].Vehicle);
             List<GSData> attachmentList = mechList[i].GetGSDataList("attachments");
 

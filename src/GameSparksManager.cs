@@ -328,7 +328,7 @@ public class GameSparksManager : MonoBehaviour
 					
 					if (temp != null)
 					{
-						if (temp.EquippedSide != EquipSide.NONE)
+						if (temp.EquippedSide != EquipSide.None)
 						{
 							if (!GameMain.Instance.Player.Mechs[temp.MechIndex].EquippedAttachments.ContainsKey(temp.EquippedSide))
 							{
@@ -726,7 +726,7 @@ public class GameSparksManager : MonoBehaviour
 					EquippableAttachment temp = AttachmentFactory.CreateAttachment(JsonConvert.DeserializeObject<IxsaNia.PlayerAttachment>(inventory[i].JSON, settings));
 					if (temp != null)
 					{
-						if (temp.EquippedSide != EquipSide.NONE)
+						if (temp.EquippedSide != EquipSide.None)
 						{
 							if(!GameMain.Instance.Player.Mechs[temp.MechIndex].EquippedAttachments.ContainsKey(temp.EquippedSide))
                             {

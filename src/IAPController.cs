@@ -34,7 +34,7 @@ public class IAPController : MonoBehaviour, IStoreListener
     {
         if (GameSparksManager.Instance != null)
         {
-            GameSparksManager.Instance.GetShopList();
+            GameSparksManager.Instance.GetShopList(null);
         }
     }
 
@@ -60,7 +60,7 @@ public class IAPController : MonoBehaviour, IStoreListener
             if (promoTimeItems[i].PromoTime <= 0)
             {
                 havePromoTimeout = true;
-                GameSparksManager.Instance.GetShopList();
+                GameSparksManager.Instance.GetShopList(null);
             }
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mech.Data;
-using IxsaNia.Constants;
 using uGUIPanelManager;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using IxsaNia.Constants;
+using static IxsaNia.Constants;
 using UIWidgets;
 using uGUIPanelManager;
 using UnityEngine;
@@ -265,7 +265,7 @@ public class ItemDetailPanel : MonoBehaviour
 				Mech.Data.AttachmentEnhanceProperty properties = ((Mech.Data.AttachmentEnhancer)draggable.Part).AttachmentEnhancement;
 				levelPr.SetLevelPR("MOD", UIController.Instance.GetSketchSprite(draggable.Part.Model),
 					UIController.Instance.GetGridStyleSprite(draggable.Part.GridStyle),
-					MechStatCalculator.Instance.GetAttachmentPR(draggable.Part));
+					MechStatCalculator.Instance.GetAttachmentPR(draggable.Part), string.Empty);
 
 				lvText.transform.parent.gameObject.SetActive(false);
 				((RectTransform) nameText.transform).anchoredPosition3D = leftNamePos;
@@ -304,7 +304,7 @@ public class ItemDetailPanel : MonoBehaviour
 				Mech.Data.VehicleEnhanceProperty properties = draggable.Part.VehicleEnhancement;
 				levelPr.SetLevelPR("Attachment", UIController.Instance.GetSketchSprite(draggable.Part.Model),
 					UIController.Instance.GetGridStyleSprite(draggable.Part.GridStyle),
-					MechStatCalculator.Instance.GetAttachmentPR(draggable.Part));
+					MechStatCalculator.Instance.GetAttachmentPR(draggable.Part), string.Empty);
 
 				lvText.transform.parent.gameObject.SetActive(false);
 				((RectTransform) nameText.transform).anchoredPosition3D = leftNamePos;
@@ -426,7 +426,7 @@ public class ItemDetailPanel : MonoBehaviour
 		if (IxsaNia.Constants.Attachment.UnequipAxis.X != attachment.Part.EquippedGrid.X &&
 		    IxsaNia.Constants.Attachment.UnequipAxis.Y != attachment.Part.EquippedGrid.Y &&
 		    DraraVan.MatchmakingControl.Instance.MatchStatus !=
-		    DraraVan.MatchmakingControl.State.IDLE)
+		    DraraVan.MatchmakingStatus.Idle)
 		{
 			UIController.Instance.FadeOutModal.ShowWarningMsg(
 				"Unable to upgrade items in the equipment while waiting for the battle");
@@ -697,7 +697,7 @@ public class ItemDetailPanel : MonoBehaviour
 				enableUpgradeButton = false;
 			}
 			else if (DraraVan.MatchmakingControl.Instance.MatchStatus !=
-			    DraraVan.MatchmakingControl.State.IDLE &&
+			    DraraVan.MatchmakingStatus.Idle &&
 			    IxsaNia.Constants.Attachment.UnequipAxis.X != attachment.Part.EquippedGrid.X &&
 			    IxsaNia.Constants.Attachment.UnequipAxis.Y != attachment.Part.EquippedGrid.Y)
 			{

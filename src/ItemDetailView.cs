@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Mech.Data;
 using uGUIPanelManager;
-using IxsaNia.Constants;
-using Item = Mech.Data.Item;
 using System.Linq;
 
 public class ItemDetailDesc : MonoBehaviour
@@ -126,7 +124,7 @@ public class ItemDetailEnhanceStat : MonoBehaviour
             valueStrBuilder.Append(enhance.Value.ToString());
         }
 
-        if (enhance.TargetType != TargetType.None)
+        if (enhance.TargetType != MechWeaponType.None)
         {
             // Appends the target in upper case, e.g. "+5% (FIRE)" for a target named Fire.
             valueStrBuilder.AppendFormat(specifiedSymbol, enhance.TargetType.ToString().ToUpper());

@@ -142,7 +142,7 @@ public class LobbyVehicleEditMenu : MonoBehaviour
 
     void CheckChangeBtn(DraraVan.MatchmakingStatus status)
     {
-        if(status == DraraVan.MatchmakingStatus.None)
+        if(status == DraraVan.MatchmakingStatus.Idle)
         {
             changeBtnColor.SwitchOn();
         }
@@ -173,7 +173,7 @@ public class LobbyVehicleEditMenu : MonoBehaviour
         if (coroutine != null) return;
 
         //cant change while waiting for the battle
-        if (DraraVan.MatchmakingControl.Instance.MatchStatus != DraraVan.MatchmakingStatus.None)
+        if (DraraVan.MatchmakingControl.Instance.MatchStatus != DraraVan.MatchmakingStatus.Idle)
         {
             UIController.Instance.FadeOutModal.ShowWarningMsg("Unable to change vehicle while waiting for the battle");
             return;

@@ -87,7 +87,7 @@ public class PartUpgrading : MonoBehaviour
     {
         if (!startCounter)  return;
 
-        long remainTime = UpgradeCounter.Instance.GetRemainTime(playerPartId);
+        long remainTime = (long)UpgradeCounter.Instance.GetRemainTime(playerPartId);
         int remainSecond = (int)(totalUpgradeTime - remainTime);
 
         progressBar.Value = remainSecond + 1;

@@ -1,8 +1,5 @@
-using BIT.Utilities;
-using Purchaser;
 using System.Collections;
 using System.Collections.Generic;
-using TMPro;
 using UIWidgets;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -46,7 +46,7 @@ public class RemainTokenReward : MonoBehaviour
         if (remainTime == 0)
         {
             isCountdown = false;
-            GameSparksManager.Instance.PlayerTokenInfo();
+            GameSparksManager.Instance.PlayerTokenInfo(false);
         }
         else
         {

@@ -495,7 +495,7 @@ public class UIController : MonoBehaviour
             currentEnableUIList = new List<string>();
         else
             currentEnableUIList.Clear();
-        uGUIManagedPanel[] openedPanelsOrOpening = uGUIManager.instance.managedPanels.Where(x => x.panelState == PanelState.Opened || x.panelState == PanelState.ToggleIn).ToArray();
+        uGUIManagedPanel[] openedPanelsOrOpening = uGUIManager.instance.managedPanels.Where(x => x.panelState == PanelState.Show || x.panelState == PanelState.ToggleIn).ToArray();
         for (int i = 0; i < openedPanelsOrOpening.Length; i++)
         {
             // The top bar is matched by GameObject name, so any other panel with the same name is
@@ -584,7 +584,7 @@ public class UIController : MonoBehaviour
     {
         for (int i = 0; i < modalList.Count; i++)
         {
-            if (uGUIManager.instance.FindPanelInst(modalList[i].gameObject.name).panelState == PanelState.Opened)
+            if (uGUIManager.instance.FindPanelInst(modalList[i].gameObject.name).panelState == PanelState.Show)
             {
                 modalList[i].BackEvent();
                 return true;

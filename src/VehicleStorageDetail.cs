@@ -4,13 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using DataAsset;
 using GameAnalyticsSDK;
 using Mech.Data;
 using UniRx;
 using IxsaNia;
 using DraraVan;
-using Define;
 
 /// <summary>
 /// Detail panel for the garage screen. Shows the selected card's stats, either a 3D model or an
@@ -489,8 +487,8 @@ public class VehicleStorageDetail : MonoBehaviour {
         previewBtnOn.SetActive(isPreview);
         gridBtnOn.SetActive(!isPreview);
 
-        previewBtnText.color = isPreview ? Color.white : Constants.Color.DarkTextColor;
-        gridBtnText.color = isPreview ? Constants.Color.DarkTextColor : Color.white;
+        previewBtnText.color = isPreview ? Color.white : IxsaNia.Constants.Color.DarkTextColor;
+        gridBtnText.color = isPreview ? IxsaNia.Constants.Color.DarkTextColor : Color.white;
     }
 
     private void ClickTrashcanBtn()

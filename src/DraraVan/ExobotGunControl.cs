@@ -242,8 +242,8 @@ namespace DraraVan
                 // target, so the ray does not start inside the mech itself.
                 selfPosition += toTarget.normalized * selfSize.z * 0.5f;
 
-                // Aiming and auto-fire run only while the camera is in Free mode.
-                if (cameraControl.CameraMode == CameraController.CameraStatus.Free)
+                // Aiming and auto-fire run only while the camera is in Normal mode.
+                if (cameraControl.CameraMode == CameraMode.Normal)
                 {
                     if (isForceRotatedCamera)
                     {

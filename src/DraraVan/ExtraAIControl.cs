@@ -24,8 +24,8 @@ namespace DraraVan
 
 		void Update()
 		{
-			// Only Labor-style mechs drive the animator from the nav agent's speed.
-			if (mechInfo.Definition.ControlStyle == MechBufferType.e_ControlStyle.Labor)
+			// Only Mech-style vehicles drive the animator from the nav agent's speed.
+			if (mechInfo.Definition.ControlStyle == VehicleControlStyle.Mech)
 			{
 				float forwardSpeed = Vector3.Dot(mTransform.forward, navAgent.velocity);
 				currentForwardSpeed = stateHandler.GetFloat("Velocity");

@@ -5,7 +5,6 @@ using UI.Battle.Presenters;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
-using VehicleCommon.Data;
 using Random = UnityEngine.Random;
 
 namespace DraraVan

@@ -84,7 +84,7 @@ namespace DraraVan
             }
 
             DamageTextGenerator.DamageTarget target = mechInfo.MechStatus[statusIndex] is SpaceEntityStatus
-                                                         ? DamageTextGenerator.DamageTarget.Machine
+                                                         ? DamageTextGenerator.DamageTarget.Vehicle
                                                          : DamageTextGenerator.DamageTarget.Attachment;
 
             mechInfo.MechStatus[statusIndex].HitPoint.Value -= deltaValue;
@@ -177,7 +177,7 @@ namespace DraraVan
                     }
                 }
 
-                if ((emoteCategory == EmotePanelControl.Channel.World) || (emoteCategory == EmotePanelControl.Channel.Team && p))
+                if ((emoteCategory == EmotePanelControl.Channel.All) || (emoteCategory == EmotePanelControl.Channel.Team && p))
                 {
                     BroadcastMessageControl.Instance.AddMessage(emoteSprite, p, BroadcastMessageControl.MessageType.Emotion);
                 }

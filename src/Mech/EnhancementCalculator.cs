@@ -271,7 +271,7 @@ public static class EnhancementCalculator
             return 0f;
         }
 
-        if (attribute.Type == EnhanceAttributeType.Plus)
+        if (attribute.Type == ValueType.Real)
         {
             return attribute.Value;
         }

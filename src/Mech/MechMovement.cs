@@ -1,7 +1,6 @@
 namespace Mech
 {
 using System.Collections;
-using IxsaNia.Constants;
 using DraraVan;
 using UnityEngine;
 
@@ -106,7 +105,7 @@ public class MechMovement : MonoBehaviour
 			return;
 		}
 
-		if (BattleMain.Instance.CurrentGameState == DraraVan.GameState.Pause || status.IsDead)
+		if (BattleMain.Instance.CurrentGameState == DraraVan.GameState.End || status.IsDead)
         {
 			if (IsGrounded)
 			{
@@ -184,7 +183,7 @@ public class MechMovement : MonoBehaviour
 		// This dead zone keeps small input from turning the mech or resetting MoveDirection.
 		if (move.sqrMagnitude > 0.01f)
 		{
-			if (mechInfo.Definition.ControlStyle == VehicleControlStyle.Mecha)
+			if (mechInfo.Definition.ControlStyle == VehicleControlStyle.Mech)
 			{
 				mechTransform.rotation =
 					Quaternion.Slerp(mechTransform.rotation,

@@ -212,18 +212,18 @@ namespace Mech.Data
             error = null;
             if (!mech.Vehicle.EquippableGrids.ContainsKey(side))
             {
-                error = new ExoError(ExoError.ErrorId.InvalidEquippedGrid, $"The equip side: {side} doesn't exist.");
+                error = new ExoError((int)EquipErrorCode.NonExistentEquippableSide, $"The equip side: {side} doesn't exist.");
                 return null;
             }
             if (mech.Vehicle.EquippableGrids[side] == null)
             {
-                error = new ExoError(ExoError.ErrorId.NoEquipGrids, $"There is no working grids.");
+                error = new ExoError((int)EquipErrorCode.NoWorkingGrids, $"There is no working grids.");
                 return null;
             }
             // EquippableSide is a set of flags. Every bit of the requested side must be allowed.
             if ((attachment.EquippableSide & side) != side)
             {
-                error = new ExoError(ExoError.ErrorId.EquipSide, $"This part cannot equip to side: {side}");
+                error = new ExoError((int)EquipErrorCode.WrongEquipSide, $"This part cannot equip to side: {side}");
                 return null;
             }
             // Works on a copy so that the PendingToUse marks for the preview never reach the
@@ -242,8 +242,8 @@ namespace Mech.Data
                 {
 
                     // Scans roots in x-major order. A root is kept only when every covered cell is
-                    // inside the grid and neither Unable nor Using.
-                    if (sourceMap[x, y] == GridState.Unable || sourceMap[x, y] == GridState.Using)
+                    // inside the grid and neither Inactive nor Using.
+                    if (sourceMap[x, y] == GridState.Inactive || sourceMap[x, y] == GridState.Using)
                     {
                         continue;
                     }
@@ -255,7 +255,7 @@ namespace Mech.Data
 
                         checkEq.X = x + grids[i].X;
                         checkEq.Y = y + grids[i].Y;
-                        if (checkEq.X >= xCount || checkEq.X < 0 || checkEq.Y >= yCount || checkEq.Y < 0 || sourceMap[checkEq.X, checkEq.Y] == GridState.Unable || sourceMap[checkEq.X, checkEq.Y] == GridState.Using)
+                        if (checkEq.X >= xCount || checkEq.X < 0 || checkEq.Y >= yCount || checkEq.Y < 0 || sourceMap[checkEq.X, checkEq.Y] == GridState.Inactive || sourceMap[checkEq.X, checkEq.Y] == GridState.Using)
                         {
                             available = false;
                             break;
@@ -264,7 +264,7 @@ namespace Mech.Data
                     if (available)
                     {
                         // Marks the accepted footprint as PendingToUse. Later roots may still use
-                        // those cells, because only Unable and Using block a root.
+                        // those cells, because only Inactive and Using block a root.
                         for (int i = 0; i < length; i++)
                         {
                             checkEq.X = x + grids[i].X;
@@ -288,12 +288,12 @@ namespace Mech.Data
             error = null;
             if (!mech.Vehicle.EquippableGrids.ContainsKey(side))
             {
-                error = new ExoError(ExoError.ErrorId.InvalidEquippedGrid, "The part is equipped already.");
+                error = new ExoError((int)EquipErrorCode.NonExistentEquippableSide, "The part is equipped already.");
                 return false;
             }
-            if (attachment.EquippedGrid.X != Constants.Attachment.UnequipAxis.X && attachment.EquippedGrid.Y != Constants.Attachment.UnequipAxis.Y)
+            if (attachment.EquippedGrid.X != IxsaNia.Constants.Attachment.UnequipAxis.X && attachment.EquippedGrid.Y != IxsaNia.Constants.Attachment.UnequipAxis.Y)
             {
-                error = new ExoError(ExoError.ErrorId.InvalidEquippedGrid, "The part is equipped already.");
+                error = new ExoError((int)EquipErrorCode.PartIsUsing, "The part is equipped already.");
                 return false;
             }
             // Run again so the static list reflects this attachment and side, not an earlier
@@ -304,7 +304,7 @@ namespace Mech.Data
             }
             if (side != _currentEquipSide)
             {
-                error = new ExoError(ExoError.ErrorId.InvalidEquipSide, "You're trying to equip the part to a non-working side and that is not allowed.");
+                error = new ExoError((int)EquipErrorCode.NotOnWorkingGridsSide, "You're trying to equip the part to a non-working side and that is not allowed.");
                 return false;
             }
             // The requested root must be one of the roots the preview found.
@@ -319,7 +319,7 @@ namespace Mech.Data
             }
             if (!isContains)
             {
-                error = new ExoError(ExoError.ErrorId.EquipGridNotAllowed, "Equip gird (" + equipGrid.X + ", " + equipGrid.Y + ") is not allowed.");
+                error = new ExoError((int)EquipErrorCode.EquipGridNotAllowed, "Equip gird (" + equipGrid.X + ", " + equipGrid.Y + ") is not allowed.");
                 return false;
             }
             attachment.EquippedGrid = equipGrid;
@@ -341,7 +341,7 @@ namespace Mech.Data
         /// </summary>
         public static void ConnectToVehicle(this PlayerMech mech, EquippableAttachment attachment)
         {
-            if (attachment.EquippedGrid.X == Constants.Attachment.UnequipAxis.X || attachment.EquippedGrid.Y == Constants.Attachment.UnequipAxis.Y)
+            if (attachment.EquippedGrid.X == IxsaNia.Constants.Attachment.UnequipAxis.X || attachment.EquippedGrid.Y == IxsaNia.Constants.Attachment.UnequipAxis.Y)
                 return;
             var side = attachment.EquippedSide;
             mech.Vehicle.AttachmentsEnergy += attachment.EnergyCost;
@@ -366,12 +366,12 @@ namespace Mech.Data
             error = null;
             if (!mech.EquippedAttachments.ContainsKey(side))
             {
-                error = new ExoError(ExoError.ErrorId.UnableFindTheSide, "No such of equipped side: " + side);
+                error = new ExoError((int)EquipErrorCode.NonExistentEquippedSide, "No such of equipped side: " + side);
                 return false;
             }
             if (!mech.EquippedAttachments[side].Contains(attachment))
             {
-                error = new ExoError(ExoError.ErrorId.UnableFindTheAttachment, "This part could not be found in equippable grid side: " + side);
+                error = new ExoError((int)EquipErrorCode.PartNotFoundInEquippableGrids, "This part could not be found in equippable grid side: " + side);
                 return false;
             }
             // Frees the cells before EquippedGrid and EquippedSide are reset.
@@ -379,7 +379,7 @@ namespace Mech.Data
             UpdateGridState(mech.Vehicle.EquippableGrids[side], attachment.Grids, attachment.EquippedGrid, GridState.Active);
 
             mech.DisconnectFromVehicle(attachment, mech.Vehicle.IsFullGridMapEnhance);
-            attachment.EquippedGrid = Constants.Attachment.UnequipAxis;
+            attachment.EquippedGrid = IxsaNia.Constants.Attachment.UnequipAxis;
             attachment.EquippedSide = EquipSide.None;
             return true;
         }
@@ -474,7 +474,7 @@ namespace Mech.Data
                         {
                             // Unable cells get no list, so boosts never land on cells that cannot
                             // hold a part.
-                            if (grids[gird.X, gird.Y] != GridState.Unable)
+                            if (grids[gird.X, gird.Y] != GridState.Inactive)
                             {
                                 if (mech.Vehicle.AttachmentEnhancements[side][gird.X, gird.Y] == null)
                                 {
@@ -532,7 +532,7 @@ namespace Mech.Data
                     {
                         if (!EnhancementCalculator.IsOutOfGridMap(gird, xMax, yMax))
                         {
-                            if (grids[gird.X, gird.Y] != GridState.Unable)
+                            if (grids[gird.X, gird.Y] != GridState.Inactive)
                             {
                                 mech.Vehicle.AttachmentEnhancements[side][gird.X, gird.Y].Remove(enhancer);
                             }
@@ -576,7 +576,7 @@ namespace Mech.Data
                     eq.Y = check.Y + _surroundGrids[j].Y;
                     if (!EnhancementCalculator.IsOutOfGridMap(eq, xMax, yMax))
                     {
-                        if (mech.Vehicle.EquippableGrids[attachment.EquippedSide][eq.X, eq.Y] != GridState.Unable)
+                        if (mech.Vehicle.EquippableGrids[attachment.EquippedSide][eq.X, eq.Y] != GridState.Inactive)
                         {
                             var part = mech.EquippedAttachmentsGridMap[attachment.EquippedSide][eq.X, eq.Y];
                             if (part != null)

@@ -230,8 +230,8 @@ namespace UI.Battle.Presenters
                         if (PhotonNetwork.isMasterClient &&
                             BattleEndUIControl.Instance.IsAllTeammatesDestroyed(mechInfo.Data.Team))
                         {
-                            // Red maps to 1 and every other team maps to 0.
-                            var teamIndex = (mechInfo.Data.Team == Team.Red) ? 1 : 0;
+                            // The other team wins: team 0 gives 1, any other team gives 0.
+                            var teamIndex = (mechInfo.Data.Team == 0) ? 1 : 0;
                             var result = BattleEndUIControl.ResultType.EliminatedEnemies;
 
                             TeamBattleScoreControl.Instance.photonView.RPC("GameOver",

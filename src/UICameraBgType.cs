@@ -1,0 +1,8 @@
+/// <summary>
+/// The backgrounds UICameraBgController can show.
+/// </summary>
+public enum UICameraBgType
+{
+    VehicleStorage,
+    VehicleShop,
+}

@@ -1,0 +1,19 @@
+// Stand-in for Unity: art assets as blank placeholders (no pixels), known by name only.
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+    }
+
+    public class Texture2D : Texture
+    {
+    }
+
+    public class RenderTexture : Texture
+    {
+    }
+
+    public class Sprite : Object
+    {
+    }
+}
