@@ -95,7 +95,7 @@ public class EmptySlotButton : ConvertToScreenUI {
             setupBtnColor = SetupMechBtn.GetComponent<SwitchColor>();
         }
 
-        // Any status other than NONE counts as busy.
+        // Any status other than Idle counts as busy.
         if (status != MatchmakingStatus.Idle) {
             unLockBtnColor.SwitchOff();
             setupBtnColor.SwitchOff();

@@ -108,7 +108,7 @@ namespace Mech.Data
 	{
 		public int Id; 
 
-		[HideInInspector, JsonIgnore]
+		[HideInInspector]
 		public int PlayerPartId { get; set; }
 
 		public int Level;

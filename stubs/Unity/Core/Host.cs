@@ -81,7 +81,11 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, asset, preference and the time, for a fresh start.</summary>
         public static void Reset()
         {
-            foreach (var go in objects.ToArray()) go.MarkDestroyed();
+            foreach (var go in objects.ToArray())
+            {
+                foreach (var c in go.components) c.MarkDestroyed();
+                go.MarkDestroyed();
+            }
             objects.Clear();
             pendingAwake.Clear();
             destroyQueue.Clear();

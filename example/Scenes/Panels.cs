@@ -1,0 +1,30 @@
+using uGUIPanelManager;
+using UnityEngine;
+
+/// <summary>
+/// The panels of the canvases: each a uGUIManagedPanel named as the code asks for it, under a root
+/// that carries the tag the code finds it by.
+/// </summary>
+public static class Panels
+{
+    /// <summary>A panel holding a component of type T under a tagged root (the root stays active so the tag finds it).</summary>
+    public static T Tagged<T>(Transform parent, string tag, string panelName, bool shown = false) where T : Component
+    {
+        var root = SceneKit.Obj(tag + "Root", parent, tag, typeof(RectTransform));
+        return Panel<T>(root.transform, panelName, shown);
+    }
+
+    /// <summary>A panel named panelName holding a component of type T; hidden ones start inactive, as the manager hides them.</summary>
+    public static T Panel<T>(Transform parent, string panelName, bool shown = false) where T : Component
+    {
+        var go = SceneKit.Obj(panelName, parent, null, typeof(RectTransform), typeof(uGUIManagedPanel));
+        go.GetComponent<uGUIManagedPanel>().panelState = shown ? PanelState.Show : PanelState.Hide;
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    /// <summary>The message modal: the panel "Modal" with its ModalView, under the "Modal"-tagged root.</summary>
+    public static ModalView Modal(Transform parent)
+    {
+        return Tagged<ModalView>(parent, "Modal", "Modal");
+    }
+}

@@ -1,0 +1,60 @@
+using System.Linq;
+using GameSparks.Core;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Util;
+using Xunit;
+
+/// <summary>J1 start and data load, J2 sign-in to the hangar, through the example's scenes.</summary>
+public class StartTests
+{
+    [Fact]
+    public void DataAndRecipesAreLoadedBeforeTheLoginShows()
+    {
+        Game.Start();
+        Assert.True(Host.RunUntil(() => Game.LoginButtonShown(), 600));
+
+        Assert.True(GameMain.Instance.IsDataReady);
+        var assets = ExoAssetControl.Instance;
+        Assert.Equal(3, assets.VehicleDataCache.Count);
+        Assert.Equal(15, assets.AttachmentDataCache.Count);
+        Assert.NotEmpty(assets.GunSpecDataCache);
+        Assert.NotEmpty(assets.SpriteAtlasCache);
+        Assert.Equal(9, GameMain.Instance.CraftRequirements.Length);
+        Assert.All(GameMain.Instance.CraftRequirements, r => Assert.NotNull(r));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void GuestSignInLoadsThePlayerAndOpensTheLobby()
+    {
+        Game.Start();
+        Host.RunUntil(() => Game.LoginButtonShown(), 600);
+        Game.SignInAsGuest();
+        Assert.True(Host.RunUntil(Game.LobbyShown, 3000));
+
+        Assert.Equal("Exobot_Hangar", SceneManager.GetActiveScene().name);
+        var player = GameMain.Instance.Player;
+        Assert.Equal(25000, player.Metal);
+        Assert.Equal(350, player.Gems);
+        Assert.Equal(new[] { 1001, 1002, 1003 }, player.Mechs.Keys.OrderBy(k => k));
+        Assert.Equal(3, player.Mechs[1001].EquippedAttachments[Mech.Data.EquipSide.Front].Count);
+        Assert.Equal("Device", PlayerPrefs.GetString("LoginType"));
+        Assert.Contains("Battle row: Rhino (level 2", Game.LobbyLines()[2]);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void RefusedAccountDetailsShowTheServerErrorAndStayAtLogin()
+    {
+        Game.Start();
+        GameSparksServer.Handle("AccountDetails", request => GameSparksServer.Error("error_999##account locked"));
+        Host.RunUntil(() => Game.LoginButtonShown(), 600);
+        Game.SignInAsGuest();
+        Host.RunSeconds(2f);
+
+        Assert.Equal(ServerErrorLocalization.GetLocalization("{\"error\":\"error_999##account locked\"}"), Game.ModalMessage());
+        Assert.Equal("Exobot_Login", SceneManager.GetActiveScene().name);
+        Assert.DoesNotContain("GetPlayerInv", GameSparksServer.SentKeys());
+    }
+}
