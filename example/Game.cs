@@ -24,6 +24,8 @@ public static class Game
         GameSparksServer.Reset();
         Host.RegisterScene(LoginScene.Name, LoginScene.Build);
         Host.RegisterScene(HangarScene.Name, HangarScene.Build);
+        Host.RegisterScene(BattleScene.PreloaderName, BattleScene.BuildPreloader);
+        Host.RegisterScene(BattleScene.Name, BattleScene.Build);
         AnswerFrom(AccountPath);
         SceneManager.LoadScene(LoginScene.Name);
     }

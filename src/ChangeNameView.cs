@@ -54,13 +54,6 @@ public class ChangeNameView : MonoBehaviour
             return;
         }
 
-        // The same name needs no request.
-        if (newName == GameMain.Instance.Player.PlayerName)
-        {
-            ClickCancel();
-            return;
-        }
-
         GameSparksManager.Instance.SetPlayerDisplayName(newName, ChangeNameCallback);
     }
 

@@ -32,8 +32,6 @@ public class CombatResult
     {
         ErrorJson = errorJson;
         Error = error;
-        IsVictory = false;
-        IsLevelUp = false;
     }
 }
 

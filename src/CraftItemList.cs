@@ -46,6 +46,7 @@ public class CraftItemList : MonoBehaviour
     private SwitchColor armorBtnColor;
     [SerializeField]
     private SwitchColor modBtnColor;
+    [SerializeField]
     private CraftFilterTypeButton[] filterBtns;
     private List<MechWeaponType> weaponTypeList;
     private List<EnhanceType> enhanceTypeList;

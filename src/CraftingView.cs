@@ -125,9 +125,9 @@ public class CraftingView : ScreenBase
     }
 
     /// <summary>
-    /// Each list is ordered by required level. Armor and mods are first grouped by their first
-    /// enhancement, so CraftItemList puts each header above its whole group; parts without an
-    /// enhancement go last. The ordering is stable, so equal entries keep the recipe order.
+    /// Each list keeps the recipe order. Armor and mods are grouped by their first enhancement, so
+    /// CraftItemList puts each header above its whole group; parts without an enhancement go last.
+    /// The grouping is stable, so each group keeps the recipe order.
     /// </summary>
     private void SetupCraftItemDatas()
     {
@@ -161,11 +161,9 @@ public class CraftingView : ScreenBase
             }
         }
 
-        craftItemDatas[FilterType.Weapon] = weapons.OrderBy(x => x.Requirement.LevelRequirement).ToArray();
-        craftItemDatas[FilterType.Armor] = armors.OrderBy(x => GetEnhanceOrder(x.EquippableAttachment))
-            .ThenBy(x => x.Requirement.LevelRequirement).ToArray();
-        craftItemDatas[FilterType.Mod] = mods.OrderBy(x => GetEnhanceOrder(x.EquippableAttachment))
-            .ThenBy(x => x.Requirement.LevelRequirement).ToArray();
+        craftItemDatas[FilterType.Weapon] = weapons.ToArray();
+        craftItemDatas[FilterType.Armor] = armors.OrderBy(x => GetEnhanceOrder(x.EquippableAttachment)).ToArray();
+        craftItemDatas[FilterType.Mod] = mods.OrderBy(x => GetEnhanceOrder(x.EquippableAttachment)).ToArray();
     }
 
     /// <summary>

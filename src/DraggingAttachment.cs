@@ -242,6 +242,7 @@ public class DraggingAttachment : DraggableAttachment
     {
         // Drag start is delayed until the pointer passes the threshold, so small movements still
         // count as a click.
+        this.pointerDragPosition = eventData.position;
         if (this.isDrag == false)
         {
             if (!IsOutDragThreshold())

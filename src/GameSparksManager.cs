@@ -1104,6 +1104,7 @@ public class GameSparksManager : MonoBehaviour
                 if (callback != null)
                     callback(true, true, null, null, new TokenInfo());
 
+                ConnectLoadingScreen.Instance.LoadingCompleted();
                 return;
             }
 

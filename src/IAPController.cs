@@ -66,12 +66,12 @@ public class IAPController : MonoBehaviour, IStoreListener
     }
 
     /// <summary>
-    /// Returns a new array each call, built from a shared list. Currency types other than gems and
-    /// metal give an empty array.
+    /// Returns a new array each call, built from its own list, so the store's pending itemList is
+    /// left as it is. Currency types other than gems and metal give an empty array.
     /// </summary>
     public ShopItem[] GetShopList(IxsaNia.CurrencyType type)
     {
-        itemList.Clear();
+        var itemList = new List<ShopItem>();
 
         if (type == IxsaNia.CurrencyType.Gems)
         {

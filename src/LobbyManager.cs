@@ -307,7 +307,7 @@ public class LobbyManager : ScreenBase, IPointerDownHandler, IDragHandler, IEndD
         }
 
         UIController.Instance.MechReady();
-        UIController.Instance.CallTutorialTrigger();
+        UIController.Instance.CallTutorialTrigger(true);
     }
 
     public void SelectMech(LobbyVehicleEditMenu editMenu)
@@ -446,7 +446,7 @@ public class LobbyManager : ScreenBase, IPointerDownHandler, IDragHandler, IEndD
         // left for that path.
         if (GameMain.Instance.Player.PlayerUpgrade.IsUpgrading(PlayerUpgrade.UpgradeType.All))
         {
-            upgradeProgress.SetUpgrading(GameMain.Instance.Player.PlayerUpgrade.UpgradeSlotInfo[0]);
+            upgradeProgress.SetUpgrading(GameMain.Instance.Player.PlayerUpgrade.UpgradeSlotInfo.First(x => x.DataId > 0));
             LobbyTokenAnimControl.CheckLoginUpgrade = true;
             return;
         }
@@ -591,7 +591,7 @@ public class LobbyManager : ScreenBase, IPointerDownHandler, IDragHandler, IEndD
 
     private void ReceiveCallBack(bool success, bool isWaiting, CombatResult result, RewardData[] rewards, TokenInfo tokenInfo)
     {
-        if (!success)
+        if (!success || isWaiting)
         {
             return;
         }

@@ -169,10 +169,12 @@ public class PartsLayoutManager : MonoBehaviour
         {
             GameSparksManager.Instance.UpdAttachment(part.PlayerPartId, mech.Vehicle.PlayerPartId, side, axis);
         }
-        UIController.Instance.HangarScreen.InventoryManager.CheckEquippedPart(part.PlayerPartId);
 
         CalculateAttachmentEnhancements();
         equipCB(grids.GetEquippedPositionByGridAxis(axis));
+        // After the callback: the card hands its copy over to EquippedParent in it, and clears
+        // it once it leaves the inventory.
+        UIController.Instance.HangarScreen.InventoryManager.CheckEquippedPart(part.PlayerPartId);
 
         // After the callback, so a part dropped from the inventory is already under
         // EquippedParent and shines too when its neighbours boost it.

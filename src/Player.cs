@@ -392,7 +392,7 @@ public class Player
     /// <summary> 獎勵階段: 更新聯盟獎勵進度 </summary>
     public void UpdateLeague(int newLeague)
     {
-        League = newLeague;
+        RewardLeague = newLeague;
     }
 
     /// <summary> 是否開啟領取等級獎勵 </summary>

@@ -343,6 +343,7 @@ public class PlayerProfileView : ScreenBase, IPointerDownHandler, IDragHandler, 
             // Mech vehicle data
             var vehicleData = new Util.VehicleDataAssetCreateRequest(mechs[i].Vehicle.Id, false).CreatedAsset;
             // power
+            Mech.Data.PlayerMechExtensions.CalculateVehicleEnhancements(mechs[i]);
             var vehiclePower = MechStatCalculator.Instance.GetMechPR(mechs[i]);
             CreateVehicleTag(vehicle.transform, vehicleData.Name, mechs[i].Vehicle.Level, vehiclePower);  
         }

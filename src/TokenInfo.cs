@@ -5,11 +5,7 @@
 public class TokenInfo
 {
     public int CurrentTokens;
-    /// <summary>
-    /// Seconds until the next token; -1, the default, means no countdown and leaves
-    /// AddTokensCounter's deadline as it is.
-    /// </summary>
-    public long RemainTime = -1;
+    public long RemainTime;
     public int RemainTokens;
     public int ChestPrice;
 }

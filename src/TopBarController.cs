@@ -36,10 +36,6 @@ public class TopBarController : MonoBehaviour
     private Button leaderboardButton;
     [SerializeField]
     private Button settingsButton;
-    [SerializeField]
-    private Button metalButton;
-    [SerializeField]
-    private Button gemsButton;
 
     /// <summary>
     /// The lobby's main panel. The screens reached from the lobby hide it, so going back shows it
@@ -54,19 +50,15 @@ public class TopBarController : MonoBehaviour
         profileButton.onClick.AddListener(ClickProfile);
         leaderboardButton.onClick.AddListener(ClickLeaderboard);
         settingsButton.onClick.AddListener(ClickSettings);
-        metalButton.onClick.AddListener(ClickMetal);
-        gemsButton.onClick.AddListener(ClickGems);
 
         // Metal and gems are pushed by UIController on start, but nothing pushes the name and the
-        // level until they change, so all four are read here once.
+        // level until they change, so these two are read here once.
         if (GameMain.Instance == null)
             return;
 
         Player player = GameMain.Instance.Player;
         UpdateName(player.PlayerName);
         UpdateLevel(player.Level, player.CurrentExp, player.MaxExp);
-        UpdateMetal(player.Metal);
-        UpdateGems(player.Gems);
     }
 
     /// <summary>
@@ -146,16 +138,6 @@ public class TopBarController : MonoBehaviour
     private void ClickSettings()
     {
         UIController.Instance.SettingsView.OpenSettings();
-    }
-
-    private void ClickMetal()
-    {
-        UIController.Instance.ShopView.OpenShopView(ShopView.ShopType.Metal);
-    }
-
-    private void ClickGems()
-    {
-        UIController.Instance.ShopView.OpenShopView(ShopView.ShopType.Gems);
     }
 
     /// <summary>

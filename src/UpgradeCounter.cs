@@ -38,6 +38,11 @@ public class UpgradeCounter : MonoBehaviour
         for (int i = 0; i < length; i++)
         {
             tempSlot = GameMain.Instance.Player.PlayerUpgrade.UpgradeSlotInfo[i];
+            // An empty slot (DataId 0) has nothing to count down.
+            if (tempSlot.DataId <= 0)
+            {
+                continue;
+            }
             // A finished slot is reset before the server is told. DataId values above 10000 are
             // reported as weapon upgrades and the rest as mech upgrades.
             if (tempSlot.EndTime <= 0)
@@ -63,13 +68,9 @@ public class UpgradeCounter : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Always reads slot 0, whatever playerPartId is passed.
-    /// </summary>
     public double GetRemainTime(int playerPartId)
     {
-        return GameMain.Instance.Player.PlayerUpgrade
-            .UpgradeSlotInfo[0].EndTime;
+        return GameMain.Instance.Player.PlayerUpgrade.GetEndTime(playerPartId);
     }
 
     /// <summary>
@@ -116,19 +117,17 @@ public class UpgradeCounter : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns -1 when the slot is free. Otherwise the cost is remaining minutes to the power 0.9,
-    /// so 100 minutes costs 63.
+    /// Returns -1 when the part's slot is free. Otherwise the cost is remaining minutes to the
+    /// power 0.9, so 100 minutes costs 63.
     /// </summary>
     public int GetSpeedUpUpgradeCost(int playerPartId)
     {
-        if (GameMain.Instance.Player.PlayerUpgrade
-            .UpgradeSlotInfo[0].IsFree)
+        if (Array.Exists(GameMain.Instance.Player.PlayerUpgrade.UpgradeSlotInfo, x => x.PlayerPartId == playerPartId && x.IsFree))
         {
             return -1;
         }
 
-        return (int)Math.Round(Math.Pow((GameMain.Instance.Player
-            .PlayerUpgrade.UpgradeSlotInfo[0].EndTime / 60), 0.9f), 0);
+        return (int)Math.Round(Math.Pow((GetRemainTime(playerPartId) / 60), 0.9f), 0);
     }
 
     public bool IsEnoughMaterial(int id, int level)

@@ -18,7 +18,7 @@ public static partial class HangarScene
     {
         var ui = SceneKit.Obj("UIController", null, null, typeof(UIController), typeof(TutorialTrigger));
         SetAtlases(ui.GetComponent<UIController>());
-        SceneKit.Obj("Managers", null, null, typeof(ConnectLoadingScreen), typeof(IAPController), typeof(AddTokensCounter), typeof(UpgradeCounter), typeof(MatchmakingUIControl));
+        var managers = SceneKit.Obj("Managers", null, null, typeof(ConnectLoadingScreen), typeof(IAPController), typeof(AddTokensCounter), typeof(UpgradeCounter), typeof(MatchmakingUIControl));
         SceneKit.Make<TutorialController>("TutorialController");
         SceneKit.Obj("Main Camera", null, "MainCamera", typeof(Camera));
 
@@ -28,7 +28,9 @@ public static partial class HangarScene
         BuildStorageAndCraft(canvas);
         BuildShopAndRewards(canvas);
         BuildSocial(canvas);
-        SceneKit.Obj("FadeOutModal", canvas, UIController.Modal.FadeOutModalTag, typeof(FadeOutModal));
+        var toast = SceneKit.Make<FadeOutModal>("FadeOutModal", canvas, UIController.Modal.FadeOutModalTag);
+        SceneKit.Set(toast, "delayFadeout", 1.5f);
+        SceneKit.Set(toast, "duration", 0.5f);
         Panels.Modal(canvas);
 
         Preview(UIController.LobbyScreen.PreviewTag, "MechRoot", "hangar_BG");
@@ -42,6 +44,7 @@ public static partial class HangarScene
         {
             SceneKit.Fill(root);
         }
+        BattleScene.WireMatchmaking(managers.GetComponent<MatchmakingUIControl>());
     }
 
     /// <summary>A 3D preview: a tagged root with the children the code finds by path.</summary>

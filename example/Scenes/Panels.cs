@@ -1,5 +1,6 @@
 using uGUIPanelManager;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The panels of the canvases: each a uGUIManagedPanel named as the code asks for it, under a root
@@ -22,9 +23,16 @@ public static class Panels
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
-    /// <summary>The message modal: the panel "Modal" with its ModalView, under the "Modal"-tagged root.</summary>
+    /// <summary>The message modal: the panel "Modal" with its ModalView, under the "Modal"-tagged root; its confirm and close buttons hide the panel.</summary>
     public static ModalView Modal(Transform parent)
     {
-        return Tagged<ModalView>(parent, "Modal", "Modal");
+        var modal = Tagged<ModalView>(parent, "Modal", "Modal");
+        foreach (var field in new[] { "confirmBtn", "closeBtn" })
+        {
+            var button = SceneKit.Make<Button>(field, modal.transform);
+            button.onClick.AddPersistentListener(() => uGUIManager.instance.SetPanelStateInst("Modal", PanelState.Hide));
+            SceneKit.Set(modal, field, button);
+        }
+        return modal;
     }
 }

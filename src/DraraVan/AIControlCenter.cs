@@ -303,8 +303,9 @@ namespace DraraVan
 						// Re-Own
 						var photonView = AI.GetComponent<PhotonView>();
 						// Live bots are handed to the new master; the animator stream queue is
-						// reset first.
-						if (photonView.isMine && photonView.owner.ID != PhotonNetwork.masterClient.ID)
+						// reset first. A bot is a scene object with no owner until handed over, so
+						// its owner's id is read, not its owner.
+						if (photonView.isMine && photonView.ownerId != PhotonNetwork.masterClient.ID)
 						{
 							AI.GetComponent<PhotonAnimatorView>().ResetStreamQueue();
 							photonView.TransferOwnership(PhotonNetwork.masterClient);

@@ -435,14 +435,7 @@ namespace DraraVan
             properties.Add(Constants.NetPropertyKey.GameSparksPlayerId, GameMain.Instance.Player.UserId);
             PhotonNetwork.player.SetCustomProperties(properties);
 
-            LinkPhotonPlayers();
-
             SceneManager.LoadScene(battlePreloaderScene);
-        }
-
-        public override void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps)
-        {
-            LinkPhotonPlayers();
         }
 
         public override void OnLeftRoom()
@@ -465,28 +458,6 @@ namespace DraraVan
             isJoiningRoom = false;
             IsGameStarted = false;
             SetStatus(MatchmakingStatus.Idle);
-        }
-
-        /// <summary>
-        /// Gives each player's pilot its Photon player once that player has published its id.
-        /// </summary>
-        private void LinkPhotonPlayers()
-        {
-            PhotonPlayer[] players = PhotonNetwork.playerList;
-            for (int i = 0; i < players.Length; i++)
-            {
-                if (!players[i].CustomProperties.ContainsKey(Constants.NetPropertyKey.GameSparksPlayerId))
-                {
-                    continue;
-                }
-
-                Pilot pilot;
-                string pilotId = players[i].CustomProperties[Constants.NetPropertyKey.GameSparksPlayerId].ToString();
-                if (Pilots.TryGetValue(pilotId, out pilot))
-                {
-                    pilot.Owner = players[i];
-                }
-            }
         }
 
         private void ResetMatchData()

@@ -17,7 +17,8 @@ namespace UnityEngine.UI
         public float fadeDuration { get; set; }
     }
 
-    public class Selectable : UIBehaviour
+    /// <summary>Takes the press and the release over it, as Unity's does, so a click on it is its own even under a parent that handles presses (nothing is drawn, so they change nothing).</summary>
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         bool m_Interactable = true;
         ColorBlock m_Colors;
@@ -46,6 +47,14 @@ namespace UnityEngine.UI
                 }
             }
             return true;
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
         }
     }
 
