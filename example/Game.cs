@@ -26,6 +26,7 @@ public static class Game
         Host.RegisterScene(HangarScene.Name, HangarScene.Build);
         Host.RegisterScene(BattleScene.PreloaderName, BattleScene.BuildPreloader);
         Host.RegisterScene(BattleScene.Name, BattleScene.Build);
+        Host.RegisterScene(BattleScene.CombatResultName, BattleScene.BuildCombatResult);
         AnswerFrom(AccountPath);
         SceneManager.LoadScene(LoginScene.Name);
     }

@@ -121,7 +121,7 @@ public class BulletProjectile : MonoBehaviour
             }
         }
 
-        // Skipped if the struck collider no longer exists.
+        // Skipped if the struck collider no longer exists (the step below looks again).
         if (isHit && hit.transform != null)
         {
             if (!isFXSpawned)
@@ -178,10 +178,12 @@ public class BulletProjectile : MonoBehaviour
             // Example: Velocity 300 and deltaTime 0.02 give a 6-unit step, and the ray covers
             // exactly that step.
             Vector3 dir = mTransform.forward * deltaTime * Velocity;
-            if (Physics.Raycast(mTransform.position, dir,
-                                out hit, dir.magnitude, layerMask.value))
+            // Set again each step, so a hit whose collider is gone by the next frame is dropped
+            // and the bullet flies on.
+            isHit = Physics.Raycast(mTransform.position, dir,
+                                out hit, dir.magnitude, layerMask.value);
+            if (isHit)
             {
-                isHit = true;
                 timer = 0.0f;
             }
 

@@ -33,6 +33,12 @@ public class EmotePanelControl : MonoBehaviour
     private void Awake()
     {
         teamEmotes.SetActive(true);
+        // Receivers look the emote up by sprite name, so the panel's emote images fill the
+        // collection.
+        foreach (var image in teamEmotes.GetComponentsInChildren<Image>(true))
+        {
+            EmoteCollection[image.sprite.name] = image.sprite;
+        }
     }
 
     private void OnDestroy()
@@ -76,11 +82,11 @@ public class EmotePanelControl : MonoBehaviour
     {
         message.Remove(0, message.Length);
         var teamInt = 0;
-        var teamString = "";
+        var teamString = GameMain.Instance.Player.PlayerName;
         // The cast throws if the local player has no integer "Team" property set.
         teamInt = (int)PhotonNetwork.player.CustomProperties["Team"];
-        // The message is the keyword followed by the sprite name, so receivers find the emote by
-        // sprite name.
+        // The message is the sender's name, the keyword and the sprite name, so receivers show
+        // the name and find the emote by sprite name.
         message.Append(teamString).Append(emoteKeyword).Append(emoteImage.sprite.name);
 
         if (photonView != null)

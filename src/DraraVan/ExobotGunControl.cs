@@ -287,9 +287,8 @@ namespace DraraVan
                             Aim.Position = searchedStatus.transform.position;
                             if (targetCollider != null)
                             {
-                                // The transformed collider center is discarded, so Aim.Position
-                                // stays at the part's pivot.
-                                searchedStatus.transform.TransformDirection(targetCollider.center);
+                                // Aims at the collider's center, offset from the part's pivot.
+                                Aim.Position += searchedStatus.transform.TransformDirection(targetCollider.center);
                             }
                         }
                         aimIcon.SetUIPosition(Aim.Position);

@@ -33,7 +33,7 @@ namespace DraraVan
         private Text cooldownTimerLabel;
         private Animator buttonAnimator;
 
-        private Dictionary<float, string> timerString = new Dictionary<float, string>();
+        private Dictionary<int, string> timerString = new Dictionary<int, string>();
 
         /// <summary>
         /// Skills are created for every robot, but the button, icon and countdown are only wired up
@@ -65,12 +65,12 @@ namespace DraraVan
                 return;
             }
 
-            // Precomputes labels for 0.0 to 59.9 seconds in 0.1 steps, so the cooldown loop needs
-            // no string formatting each frame.
+            // Precomputes labels for 0.0 to 59.9 seconds in 0.1 steps, keyed by tenths of a
+            // second, so the cooldown loop needs no string formatting each frame.
             for (float i = 0; 60f * 10 > i; ++i)
             {
                 var count = i / 10f;
-                timerString.Add(count, count.ToString("00.0"));
+                timerString.Add((int)i, count.ToString("00.0"));
             }
 
             this.cooldownTime = mech.Vehicle.VehicleSkill.Cooldown;
@@ -220,16 +220,15 @@ namespace DraraVan
 
         private IEnumerator CooldownSkill()
         {
-            // The label lookup needs cooldown minus the rounded timer to land on a precomputed
-            // key; a cooldown that is not a multiple of 0.1, above 59.9 seconds, or a float sum
-            // that drifts off a key, makes the dictionary throw.
+            // The label is looked up by the tenths of a second left, rounded, so frame times
+            // always land on a key (none below 0 on the last frame); a cooldown above 59.9
+            // seconds makes the dictionary throw.
             while(this.timer < this.cooldownTime)
             {
                 this.timer += Time.deltaTime;
                 if (this.isMainPlayer)
                 {
-                    var removeDecimalPointTimer = Mathf.Round(this.timer * 10f) / 10f;
-                    var time = this.cooldownTime - removeDecimalPointTimer;
+                    var time = Mathf.Max(0, Mathf.RoundToInt((this.cooldownTime - this.timer) * 10f));
                     this.cooldownTimerLabel.text = this.timerString[time];
                     this.cooldownIcon.fillAmount = this.timer / this.cooldownTime;
                 }

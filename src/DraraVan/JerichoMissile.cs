@@ -174,19 +174,11 @@ namespace DraraVan
                 body.SetActive(true);
             }
 
-            // Ticked by the manager when the scene has one, otherwise by its own Update.
-            if (!isScheduled && ProjectileUpdateManager.Instance != null)
+            // Ticked by the battle scene's manager.
+            if (!isScheduled)
             {
                 ProjectileUpdateManager.Instance.Schedule(this);
                 isScheduled = true;
-            }
-        }
-
-        private void Update()
-        {
-            if (!isScheduled && phase != Phase.Idle)
-            {
-                ManagedUpdate(Time.deltaTime);
             }
         }
 
@@ -234,7 +226,7 @@ namespace DraraVan
         {
             Vector3 step = mTransform.forward * Settings.Velocity * deltaTime;
             RaycastHit hit;
-            if (FindHit(mTransform.position, step, out hit))
+            if (Missile.FindHit(mTransform.position, step, layerMask.value, ownerTransform, out hit))
             {
                 mTransform.position = hit.point;
                 Quaternion impactRotation = Quaternion.FromToRotation(Vector3.forward, hit.normal);
@@ -326,7 +318,7 @@ namespace DraraVan
 
                 Vector3 step = subRotations[i] * Vector3.forward * Settings.Velocity * deltaTime;
                 RaycastHit hit;
-                if (FindHit(subPositions[i], step, out hit))
+                if (Missile.FindHit(subPositions[i], step, layerMask.value, ownerTransform, out hit))
                 {
                     DestroySubMissile(i, hit.point, Quaternion.FromToRotation(Vector3.forward, hit.normal), hit.collider.gameObject, IsTarget(hit));
                     continue;
@@ -423,36 +415,6 @@ namespace DraraVan
                 aimPoint.y += targetInfo.Definition.Size.y * 0.5f;
             }
             return aimPoint;
-        }
-
-        /// <summary>
-        /// The nearest collider along a step, skipping the firing mech's own colliders.
-        /// </summary>
-        private bool FindHit(Vector3 origin, Vector3 step, out RaycastHit nearest)
-        {
-            nearest = new RaycastHit();
-            float distance = step.magnitude;
-            if (distance <= 0f)
-            {
-                return false;
-            }
-
-            RaycastHit[] hits = Physics.RaycastAll(origin, step, distance, layerMask.value);
-            bool found = false;
-            for (int i = 0; i < hits.Length; i++)
-            {
-                if (ownerTransform != null && hits[i].collider.transform.IsChildOf(ownerTransform))
-                {
-                    continue;
-                }
-
-                if (!found || hits[i].distance < nearest.distance)
-                {
-                    nearest = hits[i];
-                    found = true;
-                }
-            }
-            return found;
         }
 
         /// <summary>

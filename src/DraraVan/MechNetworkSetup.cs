@@ -142,6 +142,7 @@ namespace DraraVan
                 attachmentHitPointPresenter.Paramters.LifeBar = mainUi.Find("Canvas/Player Life Bar/Background/Fill").GetComponent<Image>();
                 var eventBinder = mainUi.Find("Combat Buttons Event Binder").GetComponent<CombatButtonsEventBinder>();
                 eventBinder.Setup(inputControl.GetComponent<PlayerInputController>());
+                GameObject.FindWithTag("EmoteControl").GetComponent<EmotePanelControl>().SetupPhotonView(photonView);
 
                 mRigidbody.interpolation = RigidbodyInterpolation.Interpolate;
             }

@@ -107,19 +107,11 @@ namespace DraraVan
                 body.SetActive(true);
             }
 
-            // Ticked by the manager when the scene has one, otherwise by its own Update.
-            if (!isScheduled && ProjectileUpdateManager.Instance != null)
+            // Ticked by the battle scene's manager.
+            if (!isScheduled)
             {
                 ProjectileUpdateManager.Instance.Schedule(this);
                 isScheduled = true;
-            }
-        }
-
-        private void Update()
-        {
-            if (!isScheduled && isFlying)
-            {
-                ManagedUpdate(Time.deltaTime);
             }
         }
 
@@ -171,7 +163,7 @@ namespace DraraVan
 
             Vector3 step = mTransform.forward * speed * deltaTime;
             RaycastHit hit;
-            if (FindHit(mTransform.position, step, out hit))
+            if (FindHit(mTransform.position, step, layerMask.value, ownerTransform, out hit))
             {
                 mTransform.position = hit.point;
                 bool isTarget = hit.collider.gameObject.layer != groundLayer && hit.collider.gameObject.layer != environmentLayer;
@@ -207,9 +199,10 @@ namespace DraraVan
         }
 
         /// <summary>
-        /// The nearest collider along this frame's step, skipping the firing mech's own colliders.
+        /// The nearest collider along a step, skipping the firing mech's own colliders (the Jericho
+        /// missile's too).
         /// </summary>
-        private bool FindHit(Vector3 origin, Vector3 step, out RaycastHit nearest)
+        internal static bool FindHit(Vector3 origin, Vector3 step, int layerMask, Transform ownerTransform, out RaycastHit nearest)
         {
             nearest = new RaycastHit();
             float distance = step.magnitude;
@@ -218,7 +211,7 @@ namespace DraraVan
                 return false;
             }
 
-            RaycastHit[] hits = Physics.RaycastAll(origin, step, distance, layerMask.value);
+            RaycastHit[] hits = Physics.RaycastAll(origin, step, distance, layerMask);
             bool found = false;
             for (int i = 0; i < hits.Length; i++)
             {

@@ -24,9 +24,8 @@ namespace DraraVan
         // 避免頻繁提交資料
         private YieldInstruction processBuffTime = new WaitForSeconds(0.2f);
 
-        private Coroutine damageDealtWriteToServerJob;
-        private Coroutine killsWriteToServerJob;
-        private Coroutine capturesWriteToServerJob;
+        // One pending write per record (pilotId::Field): a newer value of that record replaces it.
+        private Dictionary<string, Coroutine> writeToServerJobs = new Dictionary<string, Coroutine>();
         private Dictionary<string, PlayerRecordGSData> requestRecords = new Dictionary<string, PlayerRecordGSData>();
 
         [SerializeField]
@@ -59,11 +58,11 @@ namespace DraraVan
                 Debug.Log(pilotId + " damage dealt: " + DamageDealts[pilotId]);
             }
 
-            if (damageDealtWriteToServerJob != null)
+            if (writeToServerJobs.ContainsKey(storeKey))
             {
-                StopCoroutine(damageDealtWriteToServerJob);
+                StopCoroutine(writeToServerJobs[storeKey]);
             }
-            damageDealtWriteToServerJob = StartCoroutine(WriteScoreToServer(storeKey, DamageDealts[pilotId]));
+            writeToServerJobs[storeKey] = StartCoroutine(WriteScoreToServer(storeKey, DamageDealts[pilotId]));
         }
 
         public void AddKill(string pilotId)
@@ -89,13 +88,12 @@ namespace DraraVan
                 Debug.Log(pilotId + " kills: " + Kills[pilotId]);
             }
 
-            if (killsWriteToServerJob != null)
+            if (writeToServerJobs.ContainsKey(storeKey))
             {
-                StopCoroutine(killsWriteToServerJob);
+                StopCoroutine(writeToServerJobs[storeKey]);
             }
-            // The coroutine is shared across pilots, so a kill by one pilot within 0.2 s stops the
-            // pending write of another pilot's kill.
-            killsWriteToServerJob = StartCoroutine(WriteScoreToServer(storeKey, Kills[pilotId]));
+            writeToServerJobs[storeKey] = StartCoroutine(WriteScoreToServer(storeKey, Kills[pilotId]));
+            StartCoroutine(WriteScoreToServer(storeStreakKey, KillsStreak[pilotId]));
         }
 
         public void ResetKillStreakCount(string pilotId)
@@ -115,11 +113,11 @@ namespace DraraVan
                 Debug.Log(pilotId + " captures: " + Captures[pilotId]);
             }
 
-            if (capturesWriteToServerJob != null)
+            if (writeToServerJobs.ContainsKey(storeKey))
             {
-                StopCoroutine(capturesWriteToServerJob);
+                StopCoroutine(writeToServerJobs[storeKey]);
             }
-            capturesWriteToServerJob = StartCoroutine(WriteScoreToServer(storeKey, Captures[pilotId]));
+            writeToServerJobs[storeKey] = StartCoroutine(WriteScoreToServer(storeKey, Captures[pilotId]));
         }
 
         public void RemovePilotData(string pilotId)

@@ -151,7 +151,7 @@ namespace DraraVan
         {
             BattleMain.Instance.CurrentGameState = GameState.End;
             // 等玩家戰鬥紀錄完成
-            if (PlayerRecordControl.Instance.IsWritingData)
+            while (PlayerRecordControl.Instance.IsWritingData)
             {
                 yield return null;
             }
