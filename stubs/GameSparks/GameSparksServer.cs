@@ -9,17 +9,11 @@ namespace GameSparks.Core
 {
     public static class GS
     {
-        /// <summary>Whether the service is reachable; set through GameSparksServer.SetAvailable.</summary>
+        /// <summary>Whether the service is reachable: always, here.</summary>
         public static bool Available { get; internal set; } = true;
 
-        /// <summary>Raised by GameSparksServer.SetAvailable.</summary>
+        /// <summary>Raised when the service becomes reachable or is lost; it never changes here.</summary>
         public static event Action<bool> GameSparksAvailable;
-
-        internal static void RaiseAvailable(bool available)
-        {
-            Available = available;
-            GameSparksAvailable?.Invoke(available);
-        }
 
         internal static void ResetAvailable()
         {
@@ -64,12 +58,6 @@ namespace GameSparks.Core
             GS.ResetAvailable();
             Api.Messages.MatchFoundMessage.Listener = null;
             Api.Messages.MatchNotFoundMessage.Listener = null;
-        }
-
-        /// <summary>Sets GS.Available and raises GS.GameSparksAvailable with it, at once.</summary>
-        public static void SetAvailable(bool available)
-        {
-            GS.RaiseAvailable(available);
         }
 
         /// <summary>The request kinds or event keys sent, in order ("AccountDetails", "GetPlayerInv"...).</summary>

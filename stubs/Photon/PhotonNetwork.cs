@@ -60,27 +60,9 @@ public static class PhotonNetwork
         return true;
     }
 
-    public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
-    {
-        Enter(roomOptions, true);
-        return true;
-    }
-
     public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         Enter(roomOptions, true);
-        return true;
-    }
-
-    public static bool JoinRoom(string roomName)
-    {
-        Enter(null, false);
-        return true;
-    }
-
-    public static bool JoinRandomRoom()
-    {
-        Enter(null, false);
         return true;
     }
 

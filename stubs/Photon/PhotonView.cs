@@ -36,12 +36,6 @@ public class PhotonView : MonoBehaviour
         get { return ownerId == PhotonNetwork.player.ID || (ownerId == 0 && PhotonNetwork.isMasterClient); }
     }
 
-    /// <summary>The creating player; null for a scene object.</summary>
-    public new PhotonPlayer owner
-    {
-        get { return PhotonNetwork.playerList.FirstOrDefault(p => p.ID == ownerId); }
-    }
-
     public static PhotonView Find(int viewID)
     {
         return PhotonNetwork.views.TryGetValue(viewID, out var view) && view != null ? view : null;
@@ -220,10 +214,6 @@ namespace Photon
         {
         }
 
-        public virtual void OnCreatedRoom()
-        {
-        }
-
         public virtual void OnJoinedRoom()
         {
         }
@@ -240,12 +230,5 @@ namespace Photon
         {
         }
 
-        public virtual void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps)
-        {
-        }
-
-        public virtual void OnPhotonCustomRoomPropertiesChanged(ExitGames.Client.Photon.Hashtable propertiesThatChanged)
-        {
-        }
     }
 }

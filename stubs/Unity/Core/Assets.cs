@@ -5,10 +5,6 @@ namespace UnityEngine
     {
     }
 
-    public class Texture2D : Texture
-    {
-    }
-
     public class RenderTexture : Texture
     {
     }

@@ -24,12 +24,6 @@ namespace UnityEngine
             set { if (owner != null) owner.name = value; else base.name = value; }
         }
 
-        public string tag
-        {
-            get { return owner.tag; }
-            set { owner.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
             return owner.CompareTag(tag);
@@ -37,28 +31,16 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-
         public Component GetComponent(string type) { return owner.GetComponent(type); }
 
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return owner.GetComponentInChildren(type, includeInactive); }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { owner.GetComponentsInChildren(includeInactive, result); }
 
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.SendMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component
@@ -106,30 +88,9 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)Messages.Find(GetType(), methodName, 0).Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null) routine.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in coroutines.ToArray())
-            {
-                if (co.Root == routine) co.Stop();
-            }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var co in coroutines.ToArray())
-            {
-                if (co.MethodName == methodName) co.Stop();
-            }
         }
 
         public void StopAllCoroutines()
@@ -145,26 +106,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             invocations.Add(new Invocation { MethodName = methodName, Due = Time.time + time, Repeat = repeatRate });
-        }
-
-        public void CancelInvoke()
-        {
-            invocations.Clear();
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            invocations.RemoveAll(i => i.MethodName == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return invocations.Any(i => i.MethodName == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
 
         internal void RunInvocations()

@@ -45,53 +45,11 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            until = Time.realtimeSinceStartup + time;
-        }
-
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public event Action<AsyncOperation> completed;
 
         public virtual bool isDone { get; internal set; }
-
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
 
         internal void Complete()
         {
@@ -109,23 +67,12 @@ namespace UnityEngine
         object waitingFor;
         float resumeAt;
         bool stepping;
-        internal IEnumerator Root { get; }
-        internal string MethodName { get; }
         internal bool Done { get; private set; }
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            Root = routine;
-            MethodName = MethodNameOf(routine);
             stack.Push(routine);
-        }
-
-        static string MethodNameOf(IEnumerator routine)
-        {
-            // compiler-made iterators are named "<Method>d__N"
-            var n = routine.GetType().Name;
-            return n.StartsWith("<") && n.IndexOf('>') > 1 ? n.Substring(1, n.IndexOf('>') - 1) : n;
         }
 
         internal void Stop()

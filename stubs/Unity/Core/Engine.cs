@@ -18,10 +18,8 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static int frameCount { get; private set; }
 
-        static float levelLoadTime;
         static float frameDeltaTime;
 
         internal static void Advance(float dt)
@@ -46,14 +44,9 @@ namespace UnityEngine
             deltaTime = frameDeltaTime;
         }
 
-        internal static void SceneLoaded()
-        {
-            levelLoadTime = time;
-        }
-
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = levelLoadTime = frameDeltaTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = frameDeltaTime = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;
@@ -73,13 +66,9 @@ namespace UnityEngine
 
         public static void Log(object message) { Write("", message); }
 
-        public static void Log(object message, Object context) { Write("", message); }
-
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
 
         public static void LogWarning(object message) { Write("Warning: ", message); }
-
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 
         public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
 
@@ -88,10 +77,6 @@ namespace UnityEngine
             Host.Errors.Add(message?.ToString());
             Write("Error: ", message);
         }
-
-        public static void LogError(object message, Object context) { LogError(message); }
-
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
         public static void LogException(Exception exception)
         {
@@ -103,9 +88,6 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f)
-        {
-        }
     }
 
     public static class PlayerPrefs
@@ -124,13 +106,8 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { values[key] = value; }
 
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { values.Remove(key); }
-
         public static void DeleteAll() { values.Clear(); }
 
-        public static void Save() { }
     }
 
     public enum RuntimePlatform
@@ -174,12 +151,10 @@ namespace UnityEngine
     {
         /// <summary>The host sets these as the build would have them.</summary>
         public static string version { get; set; } = "1.0.0";
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        public static bool isPlaying { get { return true; } }
 
         public static string streamingAssetsPath
         {

@@ -66,8 +66,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
 
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
-
         /// <summary>Host: a listener as the inspector would set it.</summary>
         public void AddPersistentListener(UnityAction<T0> call) { AddPersistent(call); }
 

@@ -148,12 +148,6 @@ namespace UnityEngine
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-        {
-            result.Clear();
-            result.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var found = new List<Component>();
@@ -181,11 +175,6 @@ namespace UnityEngine
             return GetComponentsInParent(type, false).FirstOrDefault();
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
-        }
-
         public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
         {
             var found = new List<Component>();
@@ -194,11 +183,6 @@ namespace UnityEngine
                 if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents(type));
             }
             return found.ToArray();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)

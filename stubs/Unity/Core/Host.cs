@@ -384,11 +384,6 @@ namespace UnityEngine
             return pendingSceneOperation;
         }
 
-        internal static string SceneNameAt(int index)
-        {
-            return index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null;
-        }
-
         static void LoadPendingScene()
         {
             var name = pendingScene;
@@ -402,7 +397,6 @@ namespace UnityEngine
             old.IsLoaded = false;
             SceneManager.RaiseUnloaded(new Scene(old));
             activeScene = new SceneData { Name = name, BuildIndex = sceneOrder.IndexOf(name) };
-            Time.SceneLoaded();
             BeginBuild();
             try
             {

@@ -23,10 +23,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return data?.Name; } }
 
-        public int buildIndex { get { return data?.BuildIndex ?? -1; } }
-
-        public bool isLoaded { get { return data != null && data.IsLoaded; } }
-
         public GameObject[] GetRootGameObjects()
         {
             return Host.RootsOf(data);
@@ -46,11 +42,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName)
         {
             Host.RequestSceneLoad(sceneName);
-        }
-
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            Host.RequestSceneLoad(Host.SceneNameAt(sceneBuildIndex));
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)

@@ -41,8 +41,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => m_Keys.Length;
-
         public float Evaluate(float time)
         {
             int n = m_Keys.Length;

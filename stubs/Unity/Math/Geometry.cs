@@ -20,25 +20,12 @@ namespace UnityEngine
             m_Height = height;
         }
 
-        public float x { get => m_X; set => m_X = value; }
-        public float y { get => m_Y; set => m_Y = value; }
         public float width { get => m_Width; set => m_Width = value; }
-        public float height { get => m_Height; set => m_Height = value; }
-
-        public Vector2 position => new Vector2(m_X, m_Y);
-        public Vector2 size => new Vector2(m_Width, m_Height);
-        public Vector2 center => new Vector2(m_X + m_Width * 0.5f, m_Y + m_Height * 0.5f);
 
         public float xMin => Math.Min(m_X, m_X + m_Width);
         public float xMax => Math.Max(m_X, m_X + m_Width);
         public float yMin => Math.Min(m_Y, m_Y + m_Height);
         public float yMax => Math.Max(m_Y, m_Y + m_Height);
-
-        /// <summary>True when the point lies inside, the lower edges included and the upper edges not.</summary>
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
 
         public bool Equals(Rect other) => m_X.Equals(other.m_X) && m_Y.Equals(other.m_Y) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);
         public override bool Equals(object other) => other is Rect r && Equals(r);
@@ -63,8 +50,6 @@ namespace UnityEngine
         }
 
         public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-        public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
 
         public Vector3 min
         {
@@ -84,30 +69,6 @@ namespace UnityEngine
             m_Center = min + m_Extents;
         }
 
-        /// <summary>True when the point is inside or on the box.</summary>
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x
-                && point.y >= lo.y && point.y <= hi.y
-                && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        /// <summary>Grows the box to take in the point.</summary>
-        public void Encapsulate(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            SetMinMax(
-                new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z)),
-                new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z)));
-        }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
-        }
-
         /// <summary>True when the boxes overlap or touch.</summary>
         public bool Intersects(Bounds bounds)
         {
@@ -115,16 +76,6 @@ namespace UnityEngine
             return lo.x <= otherHi.x && hi.x >= otherLo.x
                 && lo.y <= otherHi.y && hi.y >= otherLo.y
                 && lo.z <= otherHi.z && hi.z >= otherLo.z;
-        }
-
-        /// <summary>The point of the box nearest to point (point itself when inside).</summary>
-        public Vector3 ClosestPoint(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return new Vector3(
-                Mathf.Clamp(point.x, lo.x, hi.x),
-                Mathf.Clamp(point.y, lo.y, hi.y),
-                Mathf.Clamp(point.z, lo.z, hi.z));
         }
 
         public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
@@ -145,8 +96,6 @@ namespace UnityEngine
         public float m10, m11, m12, m13;
         public float m20, m21, m22, m23;
         public float m30, m31, m32, m33;
-
-        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
         public float this[int row, int column]
         {
@@ -303,15 +252,6 @@ namespace UnityEngine
                 }
             }
             return m;
-        }
-
-        /// <summary>Transforms a point, dividing by the projective w (for projection matrices).</summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector3 v = MultiplyPoint3x4(point);
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            return new Vector3(v.x * w, v.y * w, v.z * w);
         }
 
         /// <summary>Transforms a point by the affine part only (fast path for TRS matrices).</summary>

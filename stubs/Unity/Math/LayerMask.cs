@@ -56,36 +56,5 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The layer's name, or "" for an unnamed or out-of-range layer.</summary>
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31)
-            {
-                return "";
-            }
-            lock (names)
-            {
-                return names[layer] ?? "";
-            }
-        }
-
-        /// <summary>The mask with the bits of the named layers set; unknown names are skipped.</summary>
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null)
-            {
-                throw new ArgumentNullException(nameof(layerNames));
-            }
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
-        }
     }
 }

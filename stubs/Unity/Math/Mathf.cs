@@ -65,10 +65,6 @@ namespace UnityEngine
         }
 
         // Round, as in Unity, rounds halves to the even number (System.Math.Round).
-        public static float Round(float f)
-        {
-            return (float)Math.Round(f);
-        }
 
         public static int RoundToInt(float f)
         {

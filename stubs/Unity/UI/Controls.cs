@@ -84,20 +84,6 @@ namespace UnityEngine.UI
         float m_Value;
         UnityEvent<float> m_OnValueChanged = new UnityEvent<float>();
 
-        /// <summary>Host: set as the inspector would; the value is clamped again.</summary>
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value); }
-        }
-
-        /// <summary>Host: set as the inspector would; the value is clamped again.</summary>
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value); }
-        }
-
         /// <summary>Clamped to minValue..maxValue; a change raises onValueChanged.</summary>
         public virtual float value
         {

@@ -169,13 +169,6 @@ namespace UnityEngine
             return Center + Rotation * c;
         }
 
-        public bool Contains(Vector3 p)
-        {
-            if (IsSphere) return (p - Center).sqrMagnitude < Radius * Radius;
-            var l = ToLocal(p);
-            return Math.Abs(l.x) < Extents.x && Math.Abs(l.y) < Extents.y && Math.Abs(l.z) < Extents.z;
-        }
-
         /// <summary>
         /// Where a ray (unit direction) first enters the shape grown by inflate, within maxDistance.
         /// A ray that starts inside finds nothing, as in Unity.

@@ -33,11 +33,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Host-facing (Unity's API): a shader of that name, to build materials with.</summary>
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
     }
 
     public class Material : Object
@@ -47,13 +42,6 @@ namespace UnityEngine
 
         Material()
         {
-        }
-
-        /// <summary>Host-facing (Unity's API): a new material.</summary>
-        public Material(Shader shader)
-        {
-            materialShader = shader;
-            name = shader != null ? shader.name : "";
         }
 
         /// <summary>A copy of the source's properties.</summary>
