@@ -23,6 +23,7 @@ public static partial class HangarScene
     static void BuildHangarRoom(Transform canvas)
     {
         var hangar = SceneKit.Make<HangarScreen>("HangarScreen", canvas, UIController.HangarScreenTag.ScreenTag);
+        TutorialButtons(hangar, "InventoryItem");
         hangar.PartsLayoutManager = Panels.Panel<PartsLayoutManager>(hangar.transform, "PartsLayout");
         hangar.BottomBarController = SceneKit.Make<BottomBarController>("BottomBar", hangar.transform);
         hangar.InventoryManager = Panels.Panel<InventoryManager>(hangar.transform, "Inventory");

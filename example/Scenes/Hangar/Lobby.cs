@@ -16,6 +16,8 @@ public static partial class HangarScene
         SceneKit.Set(lobby, "strMainButtonBattle", "MainButtonBattle");
         SceneKit.Set(lobby, "selectBtnPrefab", SceneKit.Prefab<SelectVehicleButton>("SelectVehicleButton", button =>
         {
+            // The label is itself its menu button: the tutorial's "VehicleMenu" event goes on the label's root.
+            SceneKit.Set(button, "button", button.gameObject.AddComponent<Button>());
             // The edit menu, a UI object, slides open under the label; it is closed until the label is tapped.
             var menu = SceneKit.Get<LobbyVehicleEditMenu>(button, "editMenu");
             menu.gameObject.AddComponent<RectTransform>();

@@ -138,13 +138,6 @@ public static partial class HangarScene
         SocialChild<Text>(dialog, controller, "dialogText");
         SocialChild<Button>(dialog, controller, "dialogBtn");
         SocialChild<RectTransform>(controller, "promptPoint").gameObject.SetActive(false);
-
-        // The hangar screen's tutorial lookup, unless its own builder gave it one.
-        var hangar = (HangarScreen)SceneKit.Find(typeof(HangarScreen));
-        if (hangar.GetComponent<TutorialSearchButton>() == null) TutorialButtons(hangar, "InventoryItem");
-        // The battle row's label is itself its menu button: the tutorial's "VehicleMenu" event goes on the label's root.
-        var label = SceneKit.Get<GameObject>(SceneKit.Find(typeof(LobbyManager)), "selectBtnPrefab").GetComponent<SelectVehicleButton>();
-        if (label.GetComponent<Button>() == null) SceneKit.Set(label, "button", label.gameObject.AddComponent<Button>());
     }
 
     const TutorialStepData.ScreenTag OnLobby = TutorialStepData.ScreenTag.LobbyScreen;
