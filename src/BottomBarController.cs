@@ -95,9 +95,9 @@ public class BottomBarController : MonoBehaviour
 
     private void OnDisable()
     {
-        // During application shutdown the game singleton may already be gone, so unsubscribing is
-        // skipped.
-        if (GameMain.Instance != null)
+        // During application shutdown the game singleton may already be gone, and after a re-login
+        // the player has no upgrades yet, so unsubscribing is skipped.
+        if (GameMain.Instance != null && GameMain.Instance.Player.PlayerUpgrade != null)
         {
             GameMain.Instance.Player.PlayerUpgrade.OnUpgradeAttachmentSeccess -= this.UpgradeAttachmentEvent;
             GameMain.Instance.Player.PlayerUpgrade.OnUpgradeVehicleSeccess -= this.UpgradeVehicleEvent;

@@ -51,7 +51,10 @@ public class DraggingAttachment : DraggableAttachment
 
     private void OnDestroy()
     {
-        GameMain.Instance.Player.PlayerUpgrade.OnUpgradeAttachmentSeccess -= UpgradeCompletedEvent;
+        if (GameMain.Instance.Player.PlayerUpgrade != null)
+        {
+            GameMain.Instance.Player.PlayerUpgrade.OnUpgradeAttachmentSeccess -= UpgradeCompletedEvent;
+        }
     }
 
     /// <summary>

@@ -80,7 +80,10 @@ public class InventoryManager : MonoBehaviour
 	/// </summary>
 	private void OnDisable()
 	{
-		GameMain.Instance.Player.PlayerUpgrade.OnUpgradeAttachmentSeccess -= UpgradeCompletedEvent;
+		if (GameMain.Instance.Player.PlayerUpgrade != null)
+		{
+			GameMain.Instance.Player.PlayerUpgrade.OnUpgradeAttachmentSeccess -= UpgradeCompletedEvent;
+		}
 		CancelPartCard();
 		ClearInventoryItems();
 	}

@@ -182,8 +182,11 @@ public class ShopView : ModalBackEvent {
 
         currentShopItems = items;
 
-        // Creates cards only when the list is longer than the pool; cards beyond the list keep
-        // their previous state.
+        // Creates cards only when the list is longer than the pool; cards beyond the list are hidden.
+        for (int i = items.Length; i < itemCardList.Count; i++) {
+            itemCardList[i].gameObject.SetActive(false);
+        }
+
         for (int i = 0; i < items.Length; i++) {
             if (i >= itemCardList.Count) {
                 tempObj = Instantiate(itemPrefab, root);

@@ -20,7 +20,7 @@ public class HangarRoomTests
     static Player Player { get { return GameMain.Instance.Player; } }
 
     /// <summary>Signs in, then taps the vehicle in the lobby's battle row and its menu's Equip button.</summary>
-    static void OpenHangar(int vehicleId = 1001)
+    internal static void OpenHangar(int vehicleId = 1001)
     {
         Assert.True(Game.StartToLobby());
         var vehicle = UIController.Instance.LobbyManager.GetComponentsInChildren<SelectVehicleButton>().First(b => b.vehiclePartId == vehicleId);

@@ -151,7 +151,15 @@ public class ShopRewardsTests
     [Fact]
     public void TooFewGemsOpenTheGemsShopInsteadOfBuying()
     {
-        StartToLobby(account => account["AccountDetails"]["currency2"] = 100);
+        // Three metal products and two gem products: the gem list hides the third metal card.
+        StartToLobby(account =>
+        {
+            account["AccountDetails"]["currency2"] = 100;
+            var list = (JArray)account["GetShopList"]["scriptData"]["list"];
+            var third = (JObject)list[0].DeepClone();
+            third["productId"] = "metal_3";
+            list.Insert(2, third);
+        });
         var shop = UIController.Instance.ShopView;
         shop.OpenShopView(ShopView.ShopType.Metal);
         Host.RunSeconds(0.5f);

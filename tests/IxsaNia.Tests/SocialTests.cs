@@ -179,7 +179,8 @@ public class SocialTests
     [Fact]
     public void SettingsSwitchMusicAndCameraCenteringAndRelinkBackToLogin()
     {
-        Assert.True(Game.StartToLobby());
+        // From the hangar screen, so its equipped parts and bars go with the relink.
+        HangarRoomTests.OpenHangar();
         Assert.Contains("HangarBgMusic", DarkTonic.MasterAudio.MasterAudio.PlayingGroups);
         Click(UIController.Instance.TopBarController, "settingsButton");
         var settings = UIController.Instance.SettingsView;
@@ -198,5 +199,6 @@ public class SocialTests
         EventSystem.Click(SceneKit.Get<Button>(UIController.Instance.ModalView, "confirmBtn").gameObject);
         Assert.True(Host.RunUntil(Game.LoginButtonShown, 600));
         Assert.Equal("Google", PlayerPrefs.GetString("LoginType"));
+        Assert.Empty(Host.Errors);
     }
 }
