@@ -304,8 +304,9 @@ namespace DraraVan
         public void WeaponFire(bool isFire)
         {
             // Auto-fire weapons ignore the button; input is also blocked before the match starts
-            // and while a destruct warning is running.
-            if (isOnReloading || !IsAvailable || isDestroyed || isAutoFire || !MatchmakingControl.Instance.IsGameStarted || DestructWarningControl.Instance.IsProcessing)
+            // and while a destruct warning is running. A release reaches the weapon even when the
+            // button is unavailable, so a held trigger or charge always ends.
+            if (isOnReloading || (isFire && !IsAvailable) || isDestroyed || isAutoFire || !MatchmakingControl.Instance.IsGameStarted || DestructWarningControl.Instance.IsProcessing)
             {
                 return;
             }

@@ -523,7 +523,12 @@ public class CombatTests
         Host.RunSeconds(1.5f);
         Assert.Equal(2, striker.CurrentAmmo);
 
+        // Released while the target is out of sight (the button unavailable), then the target is back.
+        Place("npc10", player, new Vector3(500f, 0f, 0f));
+        Host.RunSeconds(0.5f);
+        Assert.False(button.IsAvailable);
         Release(button.gameObject);
+        Place("npc10", player, new Vector3(0f, 0f, 150f));
         Host.RunSeconds(2f);
         Assert.Equal(2, striker.CurrentAmmo);
         Assert.False(scope.gameObject.activeSelf);

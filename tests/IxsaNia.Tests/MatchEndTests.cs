@@ -143,7 +143,7 @@ public class MatchEndTests
     }
 
     [Fact]
-    public void MatchSumUpCarriesTheKillsStreakDamageAndCapturesAndTheEndScreenLeavesForTheResult()
+    public void MatchSumUpCarriesTheKillsStreakDamageAndCapturesAndTheEndScreenLeavesThroughTheResultToTheLobby()
     {
         StartBattle(Bots(1));
         UntilBotsRun(2);
@@ -191,6 +191,8 @@ public class MatchEndTests
         EventSystem.Click(leave);
         Assert.True(SceneKit.Get<GameObject>(end, "loadingScene").activeSelf);
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == BattleScene.CombatResultName, 10));
+        // From the result scene, through the login, back to the hangar's lobby.
+        Assert.True(Host.RunUntil(Game.LobbyShown, 3000));
         Assert.Empty(Host.Errors);
     }
 

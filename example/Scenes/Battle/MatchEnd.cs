@@ -112,11 +112,12 @@ public static partial class BattleScene
     }
 
     /// <summary>
-    /// Exobot_Combat_Result, where BattleEndUIControl.LeaveBattle goes at a match's end: no script
-    /// of the game names anything in it, so it holds only its camera.
+    /// Exobot_Combat_Result, where BattleEndUIControl.LeaveBattle goes at a match's end: its camera
+    /// and the CombatResultLoader that goes on to the login, and from there to the hangar.
     /// </summary>
     public static void BuildCombatResult()
     {
         SceneKit.Obj("Main Camera", null, "MainCamera", typeof(Camera), typeof(AudioListener));
+        SceneKit.Make<CombatResultLoader>("CombatResultLoader");
     }
 }
