@@ -358,12 +358,12 @@ public class BottomBarController : MonoBehaviour
     }
 
     /// <summary>
-    /// Only resets the timer here; stats are refreshed elsewhere for vehicle upgrades, unlike
-    /// attachment upgrades.
+    /// Resets the timer and refreshes the stats, as for attachment upgrades.
     /// </summary>
     private void UpgradeVehicleEvent(int playerPartId)
     {
         totalUpgradeTime = -1;
+        this.SetupMechStatus(currentMech);
         UIController.Instance.LevelUpModalView.ShowModal(playerPartId, false);
         GameMain.Instance.Player.PlayerUpgrade.ClearLevelUpData();
     }

@@ -15,11 +15,18 @@ public static class Panels
         return Panel<T>(root.transform, panelName, shown);
     }
 
-    /// <summary>A panel named panelName holding a component of type T; hidden ones start inactive, as the manager hides them.</summary>
-    public static T Panel<T>(Transform parent, string panelName, bool shown = false) where T : Component
+    /// <summary>
+    /// A panel named panelName holding a component of type T. A hidden one starts inactive, and once
+    /// hidden again its Hide state's event turns it off, unless offWhenHidden is false: the manager
+    /// only moves a hidden panel away.
+    /// </summary>
+    public static T Panel<T>(Transform parent, string panelName, bool shown = false, bool offWhenHidden = true) where T : Component
     {
         var go = SceneKit.Obj(panelName, parent, null, typeof(RectTransform), typeof(uGUIManagedPanel));
-        go.GetComponent<uGUIManagedPanel>().panelState = shown ? PanelState.Show : PanelState.Hide;
+        var panel = go.GetComponent<uGUIManagedPanel>();
+        panel.panelState = shown ? PanelState.Show : PanelState.Hide;
+        if (offWhenHidden) panel.stateTransform[1].callAfterEnterState.AddPersistentListener(() => go.SetActive(false));
+        go.SetActive(shown);
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 

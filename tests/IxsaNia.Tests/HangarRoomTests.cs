@@ -51,7 +51,13 @@ public class HangarRoomTests
 
     static bool Shown(string panel)
     {
-        return uGUIManager.instance.FindPanelInst(panel).gameObject.activeInHierarchy;
+        return uGUIManager.instance.FindPanelInst(panel).panelState == PanelState.Show;
+    }
+
+    /// <summary>How many cards the inventory lists.</summary>
+    static int ListedCards()
+    {
+        return Hangar.InventoryManager.GetComponentsInChildren<UnEquippedAttachment>().Length;
     }
 
     static string TextOf(object owner, string field)
@@ -151,6 +157,7 @@ public class HangarRoomTests
 
         ClickField(Hangar.VehicleDetailPanel, "closeBtn");
         Assert.True(Shown("Inventory"));
+        Assert.Equal(4, ListedCards());
         Assert.False(Shown("VehicleDetail"));
         Assert.Empty(Host.Errors);
     }
@@ -166,7 +173,7 @@ public class HangarRoomTests
         // heard both the layout and the inventory report ready (its tutorial check ran).
         Assert.False(SceneKit.Get<bool>(Hangar, "CheckTutorial"));
         Assert.Equal(6, Hangar.PartsLayoutManager.EquippedParent.GetComponentsInChildren<DraggingAttachment>().Length);
-        Assert.Equal(4, Hangar.InventoryManager.GetComponentsInChildren<UnEquippedAttachment>().Length);
+        Assert.Equal(4, ListedCards());
         var vulcan = PlayerPart(2003);
         Assert.Equal(100, vulcan.EnhancedProperty.MaxAmmo.FinalValue);
 
@@ -308,6 +315,11 @@ public class HangarRoomTests
 
         ClickField(detail, "closeButton");
         Assert.True(Shown("PartsLayout"));
+        // A part that is no weapon has no level or fire type to show; its detail and PR still show.
+        Click(Card(2015));
+        Assert.Equal("Shield", TextOf(detail, "nameText"));
+        Assert.True(SceneKit.Get<ItemDetailLevelPR>(detail, "levelPr").gameObject.activeInHierarchy);
+        ClickField(detail, "closeButton");
         ClickField(Hangar.InventoryManager, "materialBtn");
         var steel = Hangar.InventoryManager.GetComponentsInChildren<InventoryItem>().First();
         ClickField(steel, "button");
@@ -357,6 +369,7 @@ public class HangarRoomTests
         Assert.Equal(115, Player.GetItemAmount(40001));
         Assert.True(Player.PlayerUpgrade.CheckPartIsUpgradeState(10302, 2013));
         Assert.False(Shown("UpgradeParts"));
+        Assert.Equal(4, ListedCards());
         Assert.True(SceneKit.Get<Button>(Hangar.ItemDetailPanel, "speedUpButton").gameObject.activeSelf);
         Host.RunSeconds(29.5f, 0.25f);
         Assert.Equal("1M 30S UNTIL COMPLETE...", TextOf(Hangar.ItemDetailPanel, "upgradeRemainTimeText"));
@@ -487,6 +500,8 @@ public class HangarRoomTests
 
         Assert.Equal(1001, SentEvents("MechWorkDone").Single().GetInt("PlayerPartId"));
         Assert.Equal(3, Player.Mechs[1001].Vehicle.Level);
+        Assert.Equal("3", TextOf(Hangar.BottomBarController, "lvText"));
+        Assert.False(SceneKit.Get<GameObject>(Hangar.BottomBarController, "upgradeSpeedup").activeSelf);
         Assert.False(Player.PlayerUpgrade.IsUpgrading(PlayerUpgrade.UpgradeType.All));
         Assert.Empty(Host.Errors);
     }
@@ -497,9 +512,10 @@ public class HangarRoomTests
     public void SellingAPartRemovesItAndShowsTheMaterialsReceived()
     {
         OpenHangar();
-        GameSparksServer.Handle("SellAttachment", request => Answer("{\"attachmentRemove\": {\"PlayerPartId\": 2013}, \"items\": [{\"Id\": 1, \"Amount\": 25200}, {\"Id\": 40001, \"Amount\": 122}], \"rewardList\": [{\"Id\": 1, \"Amount\": 200}, {\"Id\": 40001, \"Amount\": 2}]}"));
+        GameSparksServer.Handle("SellAttachment", request => Answer("{\"attachmentRemove\": {\"PlayerPartId\": 2014}, \"items\": [{\"Id\": 1, \"Amount\": 25150}, {\"Id\": 40001, \"Amount\": 122}], \"rewardList\": [{\"Id\": 1, \"Amount\": 150}, {\"Id\": 40001, \"Amount\": 2}]}"));
 
-        Click(Card(2013));
+        // The Ammo Box: a part that is no weapon.
+        Click(Card(2014));
         ClickField(Hangar.ItemDetailPanel, "openSellButton");
         Assert.True(Shown("SellParts"));
         var sell = SceneKit.Get<SellPartsView>(Hangar.ItemDetailPanel, "sellView");
@@ -507,13 +523,14 @@ public class HangarRoomTests
         ClickField(sell, "sellButton");
 
         var sent = SentEvents("SellAttachment").Single();
-        Assert.Equal(new int?[] { 10302, 2013 }, new[] { sent.GetInt("DataId"), sent.GetInt("PlayerPartId") });
-        Assert.Null(PlayerPart(2013));
-        Assert.Null(Card(2013));
-        Assert.Equal(25200, Player.Metal);
+        Assert.Equal(new int?[] { 23101, 2014 }, new[] { sent.GetInt("DataId"), sent.GetInt("PlayerPartId") });
+        Assert.Null(PlayerPart(2014));
+        Assert.Null(Card(2014));
+        Assert.Equal(3, ListedCards());
+        Assert.Equal(25150, Player.Metal);
         Assert.Equal(122, Player.GetItemAmount(40001));
         Assert.True(Shown("ItemAcquired"));
-        Assert.Equal(new[] { "Metal x 200", "Steel Plate x 2" }, UIController.Instance.ItemAcquiredView.GetComponentsInChildren<AcquireItem>()
+        Assert.Equal(new[] { "Metal x 150", "Steel Plate x 2" }, UIController.Instance.ItemAcquiredView.GetComponentsInChildren<AcquireItem>()
             .Select(r => TextOf(r, "nameText") + " " + TextOf(r, "amountText")));
         Assert.False(Shown("ItemDetail"));
         Assert.Empty(Host.Errors);

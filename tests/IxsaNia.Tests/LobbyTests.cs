@@ -302,6 +302,15 @@ public class LobbyTests
         var upgrading = Field<PartUpgrading>(Header(), "partUpgrading");
         Assert.Equal(new[] { "Vulcan", "2" }, new[] { Field<Text>(upgrading, "nameText").text, Field<Text>(upgrading, "nextLvText").text });
         Assert.StartsWith("9M ", Field<Text>(upgrading, "timeText").text);
+
+        // Its speed-up, with the hangar never opened: the gems are saved, the overlay goes and the header moves on.
+        GameSparksServer.Handle("WeaponWorkDone", request => GameSparksServer.Parse(
+            "{'scriptData':{'currency2':342,'attachment':{'DataId':10201,'JsonData':'{\"PlayerPartId\":2003,\"Level\":2,\"MaxArmor\":{\"Value\":220},\"Spec\":{\"Damage\":{\"Value\":20}}}'}}}"));
+        Tap(upgrading, "speedupBtn");
+        Host.RunSeconds(0.5f);
+        Assert.Equal(new[] { 342, 2 }, new[] { GameMain.Instance.Player.Gems, GameMain.Instance.Player.InventoryParts.First(p => p.PlayerPartId == 2003).Level });
+        Assert.False(LoadingShown());
+        Assert.False(upgrading.gameObject.activeSelf);
         Assert.Empty(Host.Errors);
     }
 }

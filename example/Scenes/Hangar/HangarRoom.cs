@@ -25,8 +25,10 @@ public static partial class HangarScene
         var hangar = SceneKit.Make<HangarScreen>("HangarScreen", canvas, UIController.HangarScreenTag.ScreenTag);
         TutorialButtons(hangar, "InventoryItem");
         hangar.PartsLayoutManager = Panels.Panel<PartsLayoutManager>(hangar.transform, "PartsLayout");
-        hangar.BottomBarController = SceneKit.Make<BottomBarController>("BottomBar", hangar.transform);
-        hangar.InventoryManager = Panels.Panel<InventoryManager>(hangar.transform, "Inventory");
+        // The inventory stays on while hidden: turned off, it clears its cards, and only the
+        // hangar's opening lists them again. The bottom bar is part of it, off until it first shows.
+        hangar.InventoryManager = Panels.Panel<InventoryManager>(hangar.transform, "Inventory", offWhenHidden: false);
+        hangar.BottomBarController = SceneKit.Make<BottomBarController>("BottomBar", hangar.InventoryManager.transform);
         hangar.ItemDetailPanel = Panels.Panel<ItemDetailPanel>(hangar.transform, "ItemDetail");
         var upgradeView = Panels.Panel<UpgradePartsView>(hangar.transform, "UpgradeParts");
         var sellView = Panels.Panel<SellPartsView>(hangar.transform, "SellParts");
@@ -41,6 +43,10 @@ public static partial class HangarScene
         BuildRoomInventory(hangar.InventoryManager, dragging);
 
         var detail = hangar.ItemDetailPanel;
+        // The level and the fire type each sit in a row that the panel hides for a part with none.
+        SocialChild<Text>(SceneKit.Obj("Level", detail.transform), detail, "lvText");
+        var levelPr = SocialChild<ItemDetailLevelPR>(detail, "levelPr");
+        SocialChild<Text>(SceneKit.Obj("FireType", levelPr.transform), levelPr, "fireTypeText");
         SceneKit.Set(detail, "basicStatPrefab", SceneKit.Prefab<ItemDetailStat>("BasicStat"));
         SceneKit.Set(detail, "basicDoubleStatPrefab", SceneKit.Prefab<ItemDetailDoubleStat>("BasicDoubleStat"));
         SceneKit.Set(detail, "descStatPrefab", SceneKit.Prefab<ItemDetailDesc>("DescStat"));

@@ -1,8 +1,9 @@
 // Stand-in for uGUIPanelManager (the uGUI panel manager plug-in): uGUIManager, uGUIManagedPanel and
 // PanelStateSettings. Built into the game's assembly for the game's PanelState. Panels are found by their
-// GameObject's name. Show activates a panel, Hide deactivates it; with a transition the panel is ToggleIn
-// (or ToggleOut) for TransitionSeconds first, then enters the state and raises that state's
-// callAfterEnterState. Nothing moves on screen.
+// GameObject's name. Show activates a panel (a scene may hold it inactive); Hide leaves it active, as the
+// plug-in only moves a hidden panel to its Hide state's place. With a transition the panel is ToggleIn (or
+// ToggleOut) for TransitionSeconds first, then enters the state and raises that state's callAfterEnterState.
+// Nothing moves on screen.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,7 +47,7 @@ namespace uGUIPanelManager
             if (!animate) Step(0f);
         }
 
-        /// <summary>Advances a transition; at its end the panel enters its state (Hide deactivates it) and the state's callback runs.</summary>
+        /// <summary>Advances a transition; at its end the panel enters its state and the state's callback runs.</summary>
         internal void Step(float dt)
         {
             if (!IsMoving) return;
@@ -54,7 +55,6 @@ namespace uGUIPanelManager
             if (transitionLeft > 0f) return;
             bool show = panelState == PanelState.ToggleIn;
             panelState = show ? PanelState.Show : PanelState.Hide;
-            if (!show) gameObject.SetActive(false);
             int index = show ? 0 : 1;
             if (stateTransform != null && index < stateTransform.Length && stateTransform[index] != null)
             {
@@ -95,7 +95,7 @@ namespace uGUIPanelManager
 
         /// <summary>
         /// Adds every uGUIManagedPanel of this scene and the active one, inactive ones too, to managedPanels;
-        /// a panel new to the list is put in its start state (Show or ToggleIn: active; Hide or ToggleOut: inactive).
+        /// a panel new to the list is put in its start state (Show or ToggleIn: Show; Hide or ToggleOut: Hide).
         /// </summary>
         public void SearchPaneles()
         {
@@ -107,7 +107,6 @@ namespace uGUIPanelManager
                 managedPanels.Add(panel);
                 bool show = panel.panelState == PanelState.Show || panel.panelState == PanelState.ToggleIn;
                 panel.panelState = show ? PanelState.Show : PanelState.Hide;
-                panel.gameObject.SetActive(show);
             }
         }
 
