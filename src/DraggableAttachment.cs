@@ -362,7 +362,7 @@ public class DraggableAttachment : MonoBehaviour, IDragHandler, IEventSystemHand
 
     protected bool IsWaitToBattle()
     {
-        // True for any matchmaking status other than None.
+        // True for any matchmaking status other than Idle.
         return DraraVan.MatchmakingControl.Instance.MatchStatus != DraraVan.MatchmakingStatus.Idle;
     }
 }

@@ -1,8 +1,15 @@
 using UnityEngine;
 
+/// <summary>
+/// An item id and amount. The league table asset holds them too (LeagueData.Rewards), so the
+/// properties keep their values in a serialized field.
+/// </summary>
+[System.Serializable]
 public struct RewardData
 {
+    [field: SerializeField]
     public int Id { get; private set; }
+    [field: SerializeField]
     public int Amount { get; private set; }
 
     public RewardData(int id, int amount)

@@ -5,9 +5,9 @@ using UnityEngine.SceneManagement;
 /// Exobot_Team_Battle: the battle's controls (the start tasks, spawning, bots, scores, records),
 /// the field (ground, spawn points, capture zones), the main UI, the joystick UI, the HUD system
 /// and the camera, with the "Exobot" prefab registered for PhotonNetwork.Instantiate. Each area is
-/// built in its own file under Scenes/Battle/; the issues after the battle start add theirs through
-/// the partial hooks below (AddCombat, AddMatchEnd, AddToExobot), which run before the scene is
-/// filled.
+/// built in its own file under Scenes/Battle/; what the combat (Battle/Combat.cs) and the match's
+/// end (Battle/MatchEnd.cs) add goes in through the partial hooks below (AddCombat, AddMatchEnd,
+/// AddToExobot), which run before the scene is filled.
 /// </summary>
 public static partial class BattleScene
 {
@@ -63,10 +63,10 @@ public static partial class BattleScene
         }
     }
 
-    /// <summary>Issue 11's hook: what driving, firing, damage, skills and abilities add to the scene.</summary>
+    /// <summary>What driving, firing, damage, skills and abilities add to the scene (Battle/Combat.cs).</summary>
     static partial void AddCombat(Parts parts);
 
-    /// <summary>Issue 12's hook: what capture zones, scores, records, the end screen, messages and ping add to the scene.</summary>
+    /// <summary>What capture zones, scores, records, the end screen, messages and ping add to the scene (Battle/MatchEnd.cs).</summary>
     static partial void AddMatchEnd(Parts parts);
 
     /// <summary>Names the layers as the project settings do (8 and up).</summary>

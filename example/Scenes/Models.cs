@@ -82,7 +82,7 @@ public static partial class Models
         }
     }
 
-    /// <summary>The combat issue's hook: what the battle's jobs add to a vehicle's or a part's model (before it is filled).</summary>
+    /// <summary>What the combat adds to a vehicle's or a part's model (CombatModels.cs), before it is filled.</summary>
     static partial void AddToModel(GameObject model);
 
     /// <summary>A car's rig: the vehicle physics with its axles (a wheel controller and the wheel's model, its collider off, on each side), CarControl and the manual gravity.</summary>

@@ -95,12 +95,9 @@ namespace SickscoreGames.HUDNavigationSystem
     /// <summary>The life bar of an indicator.</summary>
     public class HNSLifeBar : MonoBehaviour
     {
-        /// <summary>The fill shown, 0 to 1.</summary>
-        public float Progress { get; private set; } = 1f;
-
+        /// <summary>The fill shown: nothing is drawn here.</summary>
         public void SetProgress(float progress)
         {
-            Progress = Mathf.Clamp01(progress);
         }
     }
 }

@@ -1,8 +1,7 @@
 // Stand-in for Master Audio (DarkTonic.MasterAudio), state only: no sound is played. It keeps which
 // sound groups exist (the MasterAudioGroup children of the MasterAudio object, as its prefab holds
-// them, and those CreateSoundGroup adds), every play request with its volume (MasterAudio.Played)
-// and which groups are playing (MasterAudio.PlayingGroups): with no clip lengths, a group counts as
-// playing from a play until StopAllOfSound.
+// them, and those CreateSoundGroup adds) and which groups are playing (MasterAudio.PlayingGroups):
+// with no clip lengths, a group counts as playing from a play until StopAllOfSound.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,8 +11,6 @@ namespace DarkTonic.MasterAudio
     {
         static MasterAudio instance;
 
-        /// <summary>Host-facing: every sound played, in order.</summary>
-        public static readonly List<SoundPlay> Played = new List<SoundPlay>();
         /// <summary>Host-facing: the groups played and not stopped since.</summary>
         public static readonly HashSet<string> PlayingGroups = new HashSet<string>();
 
@@ -25,7 +22,6 @@ namespace DarkTonic.MasterAudio
             Host.ResetHooks += () =>
             {
                 instance = null;
-                Played.Clear();
                 PlayingGroups.Clear();
             };
         }
@@ -106,27 +102,26 @@ namespace DarkTonic.MasterAudio
 
         public static bool PlaySound(string sType, float volumePercentage = 1f)
         {
-            return Play(sType, volumePercentage, null, null);
+            return Play(sType);
         }
 
         public static bool PlaySound3DAtVector3AndForget(string sType, Vector3 sourcePosition, float volumePercentage = 1f)
         {
-            return Play(sType, volumePercentage, sourcePosition, null);
+            return Play(sType);
         }
 
         public static bool PlaySound3DFollowTransform(string sType, Transform sourceTrans)
         {
-            return Play(sType, 1f, sourceTrans != null ? sourceTrans.position : (Vector3?)null, sourceTrans);
+            return Play(sType);
         }
 
-        static bool Play(string sType, float volume, Vector3? position, Transform follow)
+        static bool Play(string sType)
         {
             if (GetGroupInfo(sType) == null)
             {
                 Debug.LogWarning("MasterAudio could not find Sound Group '" + sType + "'.");
                 return false;
             }
-            Played.Add(new SoundPlay { Group = sType, Volume = volume, Position = position, Follow = follow, Time = Time.time });
             PlayingGroups.Add(sType);
             return true;
         }
@@ -146,17 +141,6 @@ namespace DarkTonic.MasterAudio
         {
             public SoundGroupVariation Variation;
         }
-    }
-
-    /// <summary>Host-facing: one play request.</summary>
-    public sealed class SoundPlay
-    {
-        public string Group;
-        public float Volume;
-        /// <summary>Where a 3D sound was played; null for a 2D one.</summary>
-        public Vector3? Position;
-        public Transform Follow;
-        public float Time;
     }
 
     /// <summary>A sound group (a child of the MasterAudio object named as the group).</summary>

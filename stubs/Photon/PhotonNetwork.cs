@@ -62,19 +62,13 @@ public static class PhotonNetwork
 
     public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
-        Enter(roomOptions, true);
-        return true;
-    }
-
-    static void Enter(RoomOptions options, bool created)
-    {
         Host.Post(() =>
         {
             currentRoom = new Room();
-            if (options?.CustomRoomProperties != null) Merge(currentRoom.CustomProperties, options.CustomRoomProperties);
-            if (created) Messages.Broadcast("OnCreatedRoom");
+            Messages.Broadcast("OnCreatedRoom");
             Messages.Broadcast("OnJoinedRoom");
         });
+        return true;
     }
 
     public static void LeaveRoom(bool becomeInactive = true)
@@ -156,7 +150,7 @@ public static class PhotonNetwork
         {
             Host.EndBuild();
         }
-        var info = new PhotonMessageInfo(localPlayer, time);
+        var info = new PhotonMessageInfo(localPlayer);
         foreach (var mb in go.GetComponents<MonoBehaviour>())
         {
             if (mb) Messages.Call(mb, "OnPhotonInstantiate", info);
@@ -260,9 +254,6 @@ public class Room
 public class RoomOptions
 {
     public byte MaxPlayers;
-    public bool IsOpen = true;
-    public bool IsVisible = true;
-    public Hashtable CustomRoomProperties;
 }
 
 public class TypedLobby

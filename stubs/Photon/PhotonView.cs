@@ -84,7 +84,7 @@ public class PhotonView : MonoBehaviour
             var callArgs = args;
             if (method.GetParameters().Length == args.Length + 1)
             {
-                callArgs = args.Concat(new object[] { new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time) }).ToArray();
+                callArgs = args.Concat(new object[] { new PhotonMessageInfo(PhotonNetwork.player) }).ToArray();
             }
             try
             {
@@ -144,12 +144,10 @@ public class PunRPC : System.Attribute
 public struct PhotonMessageInfo
 {
     public readonly PhotonPlayer sender;
-    public readonly double timestamp;
 
-    internal PhotonMessageInfo(PhotonPlayer sender, double timestamp)
+    internal PhotonMessageInfo(PhotonPlayer sender)
     {
         this.sender = sender;
-        this.timestamp = timestamp;
     }
 }
 

@@ -72,14 +72,12 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        internal ProductDefinition(string id, ProductType type)
+        internal ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
 
         public string id { get; }
-        public ProductType type { get; }
     }
 
     public class ProductMetadata
@@ -149,7 +147,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            if (definitions.All(d => d.id != id)) definitions.Add(new ProductDefinition(id, type));
+            if (definitions.All(d => d.id != id)) definitions.Add(new ProductDefinition(id));
             return this;
         }
     }

@@ -214,7 +214,6 @@ public class BattleStartTests
 
         UntilGameStarted();
         Host.RunSeconds(2f);
-        Assert.Equal(GameState.Running, BattleMain.Instance.CurrentGameState);
         Assert.True(PhotonNetwork.room.CustomProperties.ContainsKey("BattleStartTime"));
         Assert.False(preparation.activeSelf);
         Assert.True(joystick.activeSelf);

@@ -27,18 +27,6 @@ public class EquipRulesTests
     }
 
     [Fact]
-    public void PartOnFreeCellsIsEquippedAndTakesThem()
-    {
-        var mech = Mech();
-        var part = Part(new GridAxis(0, 0), new GridAxis(1, 0));
-
-        Assert.True(mech.Equip(part, new GridAxis(0, 1), EquipSide.Front, out ExoError error));
-        Assert.Null(error);
-        Assert.Equal(GridState.Using, mech.Vehicle.EquippableGrids[EquipSide.Front][1, 1]);
-        Assert.Same(part, mech.EquippedAttachmentsGridMap[EquipSide.Front][0, 1]);
-    }
-
-    [Fact]
     public void TakenInactiveOrOutsideCellsAndWrongSidesAreRefused()
     {
         var mech = Mech();

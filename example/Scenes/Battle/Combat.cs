@@ -13,7 +13,8 @@ public static partial class BattleScene
     /// event triggers that CombatButtonsEventBinder fills, the destruct warning's button and
     /// countdown panel (hidden until the game starts and the countdown runs), and the weapon
     /// button's trigger, which fires while it is held (WeaponStatusHandler.WeaponFire on pointer
-    /// down and up, as the inspector wires it).
+    /// down and up, as the inspector wires it), with its broken mark hidden until the part is shot
+    /// off.
     /// </summary>
     static partial void AddCombat(Parts parts)
     {
@@ -33,6 +34,7 @@ public static partial class BattleScene
         var weapons = parts.Canvas.Find("Weapon Buttons").GetComponent<WeaponTypeGenerator>();
         SceneKit.Set(weapons, "weaponButton", SceneKit.Prefab<WeaponStatusHandler>("Weapon Button", button =>
         {
+            SceneKit.Get<GameObject>(button, "brokenEntity").SetActive(false);
             var trigger = button.gameObject.AddComponent<EventTrigger>();
             trigger.triggers.Add(Entry(EventTriggerType.PointerDown, button, nameof(PressWeapon)));
             trigger.triggers.Add(Entry(EventTriggerType.PointerUp, button, nameof(ReleaseWeapon)));

@@ -55,6 +55,6 @@ public static partial class BattleScene
         control.gameObject.SetActive(active);
     }
 
-    /// <summary>Issue 11's hook: what the combat jobs add to the mech's prefab (before it is filled).</summary>
+    /// <summary>What the combat adds to the mech's prefab (Battle/Combat.cs), before it is filled.</summary>
     static partial void AddToExobot(GameObject exobot);
 }

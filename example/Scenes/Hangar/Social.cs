@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.UI;
@@ -80,48 +81,33 @@ public static partial class HangarScene
 
     /// <summary>
     /// The league table asset (LeaderboardStructData) the profile, the leaderboard and the league
-    /// table share: leagues 1 to 20, five to a tier (the four League icons), each 1000 rank points
-    /// wide, with a gem reward for reaching it.
+    /// table share, from the game data (leagues/league_struct).
     /// </summary>
     static LeaderboardStructData SocialLeagues()
     {
-        var data = ScriptableObject.CreateInstance<LeaderboardStructData>();
-        data.StructData = new Dictionary<int, LeagueData>();
-        string[] tiers = { "BRONZE", "SILVER", "GOLD", "DIAMOND" };
-        for (int league = 1; league <= 20; league++)
-        {
-            data.StructData[league] = new LeagueData
-            {
-                LeagueName = tiers[(league - 1) / 5] + " " + (5 - (league - 1) % 5),
-                LowerRank = (league - 1) * 1000,
-                UpperRank = league * 1000 - 1,
-                Rewards = new[] { new RewardData(2, league * 10) }
-            };
-        }
-        return data;
+        return DataAsset<LeaderboardStructData>("leagues", "league_struct");
+    }
+
+    /// <summary>An asset of the game data: the asset of that name in the bundle folder/name under StreamingAssets.</summary>
+    static T DataAsset<T>(string folder, string name) where T : Object
+    {
+        var path = Path.Combine(Application.streamingAssetsPath, "android", folder, name);
+        return AssetBundle.LoadFromFile(path).LoadAsset<T>(name);
     }
 }
 
 public static partial class HangarScene
 {
     /// <summary>
-    /// The tutorial's scene data: the step list asset and the chapter branches of the TutorialTrigger,
-    /// the controller's dialog and prompt, and the equip animation. The screens the steps name carry
-    /// their tag and a TutorialSearchButton with the keywords their steps click.
+    /// The tutorial's scene data: the step list asset of the game data (tutorial/tutorial_steps) and
+    /// the chapter branches of the TutorialTrigger, the controller's dialog and prompt, and the equip
+    /// animation. The screens the steps name carry their tag and a TutorialSearchButton with the
+    /// keywords their steps click.
     /// </summary>
     static void BuildTutorial(Transform canvas)
     {
         var trigger = (TutorialTrigger)SceneKit.Find(typeof(TutorialTrigger));
-        var steps = ScriptableObject.CreateInstance<TutorialStepList>();
-        steps.StepDict = new Dictionary<TutorialChapter, TutorialStepData[]>
-        {
-            { TutorialChapter.UnlockHangar, new[] { StepDialog(OnLobby, "THE HANGAR HAS ROOM FOR ONE MORE VEHICLE."), StepClick(OnLobby, "EmptySlotBtn") } },
-            { TutorialChapter.BuyVehicle, new[] { StepClick(OnLobby, "AddVehicleBtn"), StepClick(OnStorage, "BuySelect:10"), StepDialog(OnStorage, "TAP BUY TO GET IT.") } },
-            { TutorialChapter.BuyWeapon, new[] { StepDialog(OnLobby, "CRAFT YOUR FIRST WEAPON IN THE WORKSHOP."), StepClick(OnCraft, "CraftFilter:Weapon"), StepClick(OnCraft, "CraftSelect:10202"), StepDialog(OnCraft, "TAP CRAFT TO BUILD IT.") } },
-            { TutorialChapter.UpgradeVehicle, new[] { StepClick(OnLobby, "VehicleMenu"), StepClick(OnLobby, "EquipBtn"), StepDialog(OnHangar, "TAP UPGRADE TO MAKE THE VEHICLE STRONGER.") } },
-            { TutorialChapter.UpgradeWeapon, new[] { StepClick(OnLobby, "VehicleMenu"), StepClick(OnLobby, "EquipBtn"), StepClick(OnHangar, "InventoryItem"), StepDialog(OnHangar, "OPEN ITS DETAILS AND UPGRADE IT.") } },
-        };
-        SceneKit.Set(trigger, "StepList", steps);
+        SceneKit.Set(trigger, "StepList", DataAsset<TutorialStepList>("tutorial", "tutorial_steps"));
         SceneKit.Set(trigger, "TutorialBranchDict", new Dictionary<TutorialChapter, ITutorialBranch>
         {
             { TutorialChapter.UpgradeVehicle, new UpgradeVehicleBranch() },
@@ -138,20 +124,5 @@ public static partial class HangarScene
         SocialChild<Text>(dialog, controller, "dialogText");
         SocialChild<Button>(dialog, controller, "dialogBtn");
         SocialChild<RectTransform>(controller, "promptPoint").gameObject.SetActive(false);
-    }
-
-    const TutorialStepData.ScreenTag OnLobby = TutorialStepData.ScreenTag.LobbyScreen;
-    const TutorialStepData.ScreenTag OnStorage = TutorialStepData.ScreenTag.VehicleStorage;
-    const TutorialStepData.ScreenTag OnCraft = TutorialStepData.ScreenTag.CraftScreen;
-    const TutorialStepData.ScreenTag OnHangar = TutorialStepData.ScreenTag.HangarScreen;
-
-    static TutorialStepData StepDialog(TutorialStepData.ScreenTag screen, string message)
-    {
-        return new TutorialStepData { Screen = screen, Type = TutorialStepList.TutorialStepType.Dialog, Content = message };
-    }
-
-    static TutorialStepData StepClick(TutorialStepData.ScreenTag screen, string keyword)
-    {
-        return new TutorialStepData { Screen = screen, Type = TutorialStepList.TutorialStepType.Click, Content = keyword };
     }
 }

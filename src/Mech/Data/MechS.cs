@@ -472,7 +472,7 @@ namespace Mech.Data
                     {
                         if (!EnhancementCalculator.IsOutOfGridMap(gird, xMax, yMax))
                         {
-                            // Unable cells get no list, so boosts never land on cells that cannot
+                            // Inactive cells get no list, so boosts never land on cells that cannot
                             // hold a part.
                             if (grids[gird.X, gird.Y] != GridState.Inactive)
                             {
@@ -490,7 +490,7 @@ namespace Mech.Data
                         // on Right, which starts at (8,2), becomes (9,3).
                         gird.X += mech.Vehicle.FullMapStartGrid[side].X;
                         gird.Y += mech.Vehicle.FullMapStartGrid[side].Y;
-                        // Unlike the per-side branch, this branch skips the Unable check, because
+                        // Unlike the per-side branch, this branch skips the Inactive check, because
                         // the combined grid holds no cell states.
                         if (!EnhancementCalculator.IsOutOfGridMap(gird, xMax, yMax))
                         {

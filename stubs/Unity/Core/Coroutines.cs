@@ -47,14 +47,11 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public event Action<AsyncOperation> completed;
-
         public virtual bool isDone { get; internal set; }
 
         internal void Complete()
         {
             isDone = true;
-            completed?.Invoke(this);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity: Time (advanced by the frames the host runs), Debug (to the console and Host.Log),
+// Stand-in for Unity: Time (advanced by the frames the host runs), Debug (to the console),
 // PlayerPrefs (in memory), Application, Resources (what the host registered), Screen, QualitySettings,
 // TextAsset and the inspector attributes.
 using System;
@@ -11,22 +11,18 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get; private set; }
-        public static int frameCount { get; private set; }
 
         static float frameDeltaTime;
 
         internal static void Advance(float dt)
         {
-            frameCount++;
             unscaledDeltaTime = dt;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
             frameDeltaTime = dt * timeScale;
             deltaTime = frameDeltaTime;
@@ -46,10 +42,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = frameDeltaTime = 0f;
+            time = deltaTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = frameDeltaTime = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
-            frameCount = 0;
         }
     }
 
@@ -60,7 +55,6 @@ namespace UnityEngine
         static void Write(string level, object message)
         {
             var line = level + (message == null ? "Null" : message.ToString());
-            Host.Log.Add(line);
             if (Host.LogToConsole) Console.WriteLine(line);
         }
 

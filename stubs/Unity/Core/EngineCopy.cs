@@ -159,8 +159,6 @@ namespace UnityEngine
             if (src.transform is RectTransform sr)
             {
                 var r = (RectTransform)go.transform;
-                r.anchorMin = sr.anchorMin;
-                r.anchorMax = sr.anchorMax;
                 r.pivot = sr.pivot;
                 r.sizeDelta = sr.sizeDelta;
             }

@@ -37,8 +37,6 @@ namespace UnityEngine
 
         /// <summary>What Debug.LogError and the exceptions of messages and coroutines logged, in order.</summary>
         public static readonly List<string> Errors = new List<string>();
-        /// <summary>Every message Debug logged, in order.</summary>
-        public static readonly List<string> Log = new List<string>();
         /// <summary>Whether Debug also writes to the console.</summary>
         public static bool LogToConsole = true;
 
@@ -98,7 +96,6 @@ namespace UnityEngine
             buildingAsset = false;
             activeScene = new SceneData { Name = "", BuildIndex = -1 };
             Errors.Clear();
-            Log.Clear();
             Time.Reset();
             PlayerPrefs.DeleteAll();
             Input.Reset();
@@ -395,7 +392,6 @@ namespace UnityEngine
                 DestroyGameObject(go);
             }
             old.IsLoaded = false;
-            SceneManager.RaiseUnloaded(new Scene(old));
             activeScene = new SceneData { Name = name, BuildIndex = sceneOrder.IndexOf(name) };
             BeginBuild();
             try

@@ -1,5 +1,6 @@
-// Stand-in for Unity: Input reads the touches, keys, axes and mouse state that the host sets
-// (Press, SetAxis, SetTouches, SetMouse); presses of a frame are forgotten at its end.
+// Stand-in for Unity: Input reads the touches, keys, axes and mouse position that the host sets
+// (Press, SetAxis, SetTouches, mousePosition); presses of a frame are forgotten at its end. The host
+// presses no mouse button.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,7 +32,6 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        static readonly HashSet<int> mouseDown = new HashSet<int>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Touch[] touches = new Touch[0];
 
@@ -43,15 +43,12 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
-        public static bool GetMouseButtonDown(int button) { return mouseDown.Contains(button); }
+        public static bool GetMouseButtonDown(int button) { return false; }
 
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
 
         /// <summary>Host: the key goes down in the next frame.</summary>
         public static void Press(KeyCode key) { keysDown.Add(key); }
-
-        /// <summary>Host: the mouse button goes down in the next frame.</summary>
-        public static void PressMouse(int button) { mouseDown.Add(button); }
 
         /// <summary>Host: an axis holds this value until set again.</summary>
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
@@ -62,7 +59,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             keysDown.Clear();
-            mouseDown.Clear();
             touches = new Touch[0];
         }
 

@@ -32,7 +32,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
 
         public static Scene GetActiveScene()
         {
@@ -54,15 +53,9 @@ namespace UnityEngine.SceneManagement
             sceneLoaded?.Invoke(scene, mode);
         }
 
-        internal static void RaiseUnloaded(Scene scene)
-        {
-            sceneUnloaded?.Invoke(scene);
-        }
-
         internal static void ResetEvents()
         {
             sceneLoaded = null;
-            sceneUnloaded = null;
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity: Transform (local position, rotation and scale under a parent chain, children in
-// sibling order) and RectTransform (anchors and size kept as set; no layout engine).
+// sibling order) and RectTransform (pivot and size kept as set; no layout engine).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -31,24 +31,22 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
-        public bool hasChanged { get; set; }
-
         public Vector3 localPosition
         {
             get { return localPositionValue; }
-            set { localPositionValue = value; hasChanged = true; }
+            set { localPositionValue = value; }
         }
 
         public Quaternion localRotation
         {
             get { return localRotationValue; }
-            set { localRotationValue = value; hasChanged = true; }
+            set { localRotationValue = value; }
         }
 
         public Vector3 localScale
         {
             get { return localScaleValue; }
-            set { localScaleValue = value; hasChanged = true; }
+            set { localScaleValue = value; }
         }
 
         public Vector3 localEulerAngles
@@ -273,8 +271,6 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
@@ -322,8 +318,6 @@ namespace UnityEngine
             base.CopyFrom(other);
             if (other is RectTransform r)
             {
-                anchorMin = r.anchorMin;
-                anchorMax = r.anchorMax;
                 pivot = r.pivot;
                 sizeDelta = r.sizeDelta;
             }
