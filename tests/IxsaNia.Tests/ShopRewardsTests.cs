@@ -271,8 +271,8 @@ public class ShopRewardsTests
         Host.RunSeconds(0.5f);
         var modal = UIController.Instance.PlayerLeagueUpModalView;
         Assert.True(Shown(modal));
-        Assert.Equal("LEAGUE 3", TextOf(modal, "leagueName"));
-        Assert.Equal("1000 - 1499", TextOf(modal, "leagueRange"));
+        Assert.Equal("BRONZE 3", TextOf(modal, "leagueName"));
+        Assert.Equal("2000 - 2999", TextOf(modal, "leagueRange"));
         Assert.Equal("+ 50", TextOf(modal, "rewardAmount"));
         Assert.Equal(400, Player.Gems);
         Assert.Equal(3, Player.League);

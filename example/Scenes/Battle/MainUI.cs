@@ -48,8 +48,7 @@ public static partial class BattleScene
         UI("Combat Buttons Event Binder", mainUI, typeof(CombatButtonsEventBinder));
 
         BuildMechSelection(canvas);
-        var weapons = UI("Weapon Buttons", canvas, typeof(WeaponTypeGenerator)).GetComponent<WeaponTypeGenerator>();
-        SceneKit.Set(weapons, "weaponButton", SceneKit.Prefab<WeaponStatusHandler>("Weapon Button"));
+        UI("Weapon Buttons", canvas, typeof(WeaponTypeGenerator));
         BuildCaptureZonesHUD(parts);
         BuildMessagesAndEnd(canvas);
 

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,7 +18,7 @@ public static partial class HangarScene
         SceneKit.Set(combatResult, "rewardPrefab", SceneKit.Prefab<RewardItem>("RewardItem"));
 
         var leagueUp = Panels.Tagged<PlayerLeagueUpModalView>(canvas, UIController.Modal.PlayerLeagueUpModal, "PlayerLeagueUpModal");
-        SceneKit.Set(leagueUp, "leagueStructData", LeagueTable());
+        SceneKit.Set(leagueUp, "leagueStructData", SocialLeagues());
 
         var acquired = Panels.Tagged<ItemAcquiredView>(canvas, UIController.ItemAcquired.ScreenTag, "ItemAcquired");
         SceneKit.Set(acquired, "itemPrefab", SceneKit.Prefab<AcquireItem>("AcquireItem"));
@@ -56,23 +55,5 @@ public static partial class HangarScene
         var tween = SceneKit.Make<T>(name, parent);
         tween.enabled = false;
         return tween;
-    }
-
-    /// <summary>The league table (an Odin asset of the project): leagues 1 to 4, 500 rank points each, 50 gems for reaching one.</summary>
-    static LeaderboardStructData LeagueTable()
-    {
-        var table = ScriptableObject.CreateInstance<LeaderboardStructData>();
-        table.StructData = new Dictionary<int, LeagueData>();
-        for (int league = 1; league <= 4; league++)
-        {
-            table.StructData[league] = new LeagueData
-            {
-                LeagueName = "LEAGUE " + league,
-                LowerRank = (league - 1) * 500,
-                UpperRank = league * 500 - 1,
-                Rewards = new[] { new RewardData(2, 50) }
-            };
-        }
-        return table;
     }
 }
