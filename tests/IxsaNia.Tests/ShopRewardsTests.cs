@@ -173,6 +173,7 @@ public class ShopRewardsTests
         Assert.NotNull(Card("com.zombotstudio.ixsania.gems_1"));
         Assert.DoesNotContain("PurchaseMetal", GameSparksServer.SentKeys());
         Assert.Equal(100, Player.Gems);
+        Assert.Empty(Host.Errors);
     }
 
     static string TokenInfo(int tokens, int remainTime, int remainTokens)
