@@ -138,8 +138,14 @@ public static partial class Models
     /// <summary>A weapon's design spec, the asset of gun_spec/spec_id.</summary>
     static GunSpec Spec(int id)
     {
-        var path = Path.Combine(Application.streamingAssetsPath, "android", "gun_spec", "spec_" + id);
-        return AssetBundle.LoadFromFile(path).LoadAsset<GunSpec>("spec_" + id);
+        return DataAsset<GunSpec>("gun_spec", "spec_" + id);
+    }
+
+    /// <summary>An asset of the game data: the asset of that name in the bundle folder/name under StreamingAssets.</summary>
+    public static T DataAsset<T>(string folder, string name) where T : UnityEngine.Object
+    {
+        var path = Path.Combine(Application.streamingAssetsPath, "android", folder, name);
+        return AssetBundle.LoadFromFile(path).LoadAsset<T>(name);
     }
 
     /// <summary>The effect prefabs the weapons hand to the "FX" pool: flashes and impacts despawn themselves, projectiles fly.</summary>

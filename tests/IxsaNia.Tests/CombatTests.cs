@@ -54,8 +54,7 @@ public class CombatTests
     /// <summary>A skill bundle of the data (skill/name), for a test to give a vehicle.</summary>
     static VehicleSkillSettins Skill(string name)
     {
-        var path = System.IO.Path.Combine(Application.streamingAssetsPath, "android", "skill", name);
-        return AssetBundle.LoadFromFile(path).LoadAsset<VehicleSkillSettins>(name);
+        return Models.DataAsset<VehicleSkillSettins>("skill", name);
     }
 
     static GameObject Bot(string id)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.UI;
@@ -85,14 +84,7 @@ public static partial class HangarScene
     /// </summary>
     static LeaderboardStructData SocialLeagues()
     {
-        return DataAsset<LeaderboardStructData>("leagues", "league_struct");
-    }
-
-    /// <summary>An asset of the game data: the asset of that name in the bundle folder/name under StreamingAssets.</summary>
-    static T DataAsset<T>(string folder, string name) where T : Object
-    {
-        var path = Path.Combine(Application.streamingAssetsPath, "android", folder, name);
-        return AssetBundle.LoadFromFile(path).LoadAsset<T>(name);
+        return Models.DataAsset<LeaderboardStructData>("leagues", "league_struct");
     }
 }
 
@@ -107,7 +99,7 @@ public static partial class HangarScene
     static void BuildTutorial(Transform canvas)
     {
         var trigger = (TutorialTrigger)SceneKit.Find(typeof(TutorialTrigger));
-        SceneKit.Set(trigger, "StepList", DataAsset<TutorialStepList>("tutorial", "tutorial_steps"));
+        SceneKit.Set(trigger, "StepList", Models.DataAsset<TutorialStepList>("tutorial", "tutorial_steps"));
         SceneKit.Set(trigger, "TutorialBranchDict", new Dictionary<TutorialChapter, ITutorialBranch>
         {
             { TutorialChapter.UpgradeVehicle, new UpgradeVehicleBranch() },
