@@ -35,14 +35,15 @@ public class AnimatorStateHandler : MonoBehaviour
     /// <param name="state">체크 현재 상태 혼은 이전 상태 구분</param>
     public bool IsStateByName(int layer, string stateName, RunningState state)
     {
-        if (!HashIDs.ContainsKey(stateName))
+        string fullPath = selfAnimator.GetLayerName(layer) + "." + stateName;
+        if (!HashIDs.ContainsKey(fullPath))
         {
             // State hashes use the full path, as in "Base Layer.Idle", so they match fullPathHash.
-            // The layer name is read only the first time the name is cached.
-            HashIDs.Add(stateName, Animator.StringToHash(selfAnimator.GetLayerName(layer) + "." + stateName));
+            // The cache is keyed by that full path, so each layer gets its own entry.
+            HashIDs.Add(fullPath, Animator.StringToHash(fullPath));
         }
 
-        return IsStateByName(layer, HashIDs[stateName], state);
+        return IsStateByName(layer, HashIDs[fullPath], state);
     }
 
     /// <summary>
@@ -111,16 +112,17 @@ public class AnimatorStateHandler : MonoBehaviour
     public bool IsStateByName(int layer, string stateName)
     {
         // Same result as the RunningState.Both overload.
-        if (!HashIDs.ContainsKey(stateName))
+        string fullPath = selfAnimator.GetLayerName(layer) + "." + stateName;
+        if (!HashIDs.ContainsKey(fullPath))
         {
-            HashIDs.Add(stateName, Animator.StringToHash(selfAnimator.GetLayerName(layer) + "." + stateName));
+            HashIDs.Add(fullPath, Animator.StringToHash(fullPath));
         }
 
-        if (selfAnimator.GetCurrentAnimatorStateInfo(layer).fullPathHash == HashIDs[stateName])
+        if (selfAnimator.GetCurrentAnimatorStateInfo(layer).fullPathHash == HashIDs[fullPath])
         {
             return true;
         }
-        else if (selfAnimator.GetNextAnimatorStateInfo(layer).fullPathHash == HashIDs[stateName])
+        else if (selfAnimator.GetNextAnimatorStateInfo(layer).fullPathHash == HashIDs[fullPath])
         {
             return true;
         }
@@ -234,13 +236,14 @@ public class AnimatorStateHandler : MonoBehaviour
     /// <param name="normalizedTime">정규화 된 시작 시간</param>
     public void Play(string stateName, int layer = 0, float normalizedTime = 0f)
     {
-        if (!HashIDs.ContainsKey(stateName))
+        string fullPath = selfAnimator.GetLayerName(layer) + "." + stateName;
+        if (!HashIDs.ContainsKey(fullPath))
         {
-            // Cached with the layer prefix, so the name resolves to the same hash Play(int)
-            // expects.
-            HashIDs.Add(stateName, Animator.StringToHash(selfAnimator.GetLayerName(layer) + "." + stateName));
+            // Cached under the layer-prefixed name, so the name resolves to the same hash
+            // Play(int) expects.
+            HashIDs.Add(fullPath, Animator.StringToHash(fullPath));
         }
-        Play(HashIDs[stateName], layer, normalizedTime);
+        Play(HashIDs[fullPath], layer, normalizedTime);
     }
 
     /// <summary>
@@ -294,12 +297,13 @@ public class AnimatorStateHandler : MonoBehaviour
     /// </summary>
     public void CrossFade(string stateName, float transitionDuration, int layer = 0, float normalizedTime = 0)
     {
-        if (!HashIDs.ContainsKey(stateName))
+        string fullPath = selfAnimator.GetLayerName(layer) + "." + stateName;
+        if (!HashIDs.ContainsKey(fullPath))
         {
-            HashIDs.Add(stateName, Animator.StringToHash(selfAnimator.GetLayerName(layer) + "." + stateName));
+            HashIDs.Add(fullPath, Animator.StringToHash(fullPath));
         }
 
-        selfAnimator.CrossFade(HashIDs[stateName], transitionDuration, layer, normalizedTime);
+        selfAnimator.CrossFade(HashIDs[fullPath], transitionDuration, layer, normalizedTime);
     }
 
     /// <summary>
