@@ -33,6 +33,15 @@ public class BroadcastEmotionMessage : BroadcastMessageBase
     {
         if (emoteControl == null)
         {
+            GameObject controlObj = GameObject.FindWithTag("EmoteControl");
+            if (controlObj != null)
+            {
+                emoteControl = controlObj.GetComponent<EmotePanelControl>();
+            }
+        }
+
+        if (emoteControl == null)
+        {
             return;
         }
 
