@@ -39,12 +39,13 @@ public class CaltavioCameraShake : MonoBehaviour
     {
         float elapsed = 0.0f;
         Vector3 originalCamPos = cameraTrans.position;
+        Vector3 offset = Vector3.zero;
 
         while (elapsed < Duration)
         {
             // The base position is read again every frame, so the camera can keep moving while it
             // shakes.
-            originalCamPos = cameraTrans.position;
+            originalCamPos = cameraTrans.position - offset;
             elapsed += Time.deltaTime;
 
             float percentComplete = elapsed / Duration;
@@ -60,6 +61,7 @@ public class CaltavioCameraShake : MonoBehaviour
             shakePosition.Set(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
 
             cameraTrans.position = shakePosition;
+            offset = shakePosition - originalCamPos;
 
             yield return null;
         }
