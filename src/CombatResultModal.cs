@@ -214,6 +214,12 @@ public class CombatResultModal : ModalBackEvent
         this.expProgressAnim.GetProgressBar().Max = 100;
         this.expProgressAnim.GetProgressBar().TextType = UIWidgets.ProgressbarTextTypes.Range;
         this.itemList.Clear();
+        this.receiveMetal = 0;
+        this.receiveTokens = 0;
+        this.receiveRP = 0;
+        this.isLevelUpAnim = false;
+        this.targetExp = 0;
+        this.maxExp = this.expProgressAnim.GetProgressBar().Max;
         // Destroy is deferred to the end of the frame, so childCount stays stable while this loop
         // runs.
         for (var i = 0; i < this.root.childCount; i++)
