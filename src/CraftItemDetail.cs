@@ -427,9 +427,10 @@ public class CraftItemDetail : MonoBehaviour
         string attachType = string.Empty;
         if (attachment is AttachmentEnhancer)
         {
-            // Assumes every AttachmentEnhancer from the server has at least one enhancement; an
-            // empty array throws here, after the inventory has already been updated.
-            attachType = ((AttachmentEnhancer)attachment).AttachmentEnhancement.Enhancements[0].Enhance + ":";
+            // An AttachmentEnhancer without enhancements leaves attachType empty.
+            AttachmentEnhanceProperty enhanceProp = ((AttachmentEnhancer)attachment).AttachmentEnhancement;
+            if (enhanceProp != null && enhanceProp.Enhancements.Length > 0)
+                attachType = enhanceProp.Enhancements[0].Enhance + ":";
         }
         else if (attachment is WeaponAttachment)
         {
