@@ -119,7 +119,10 @@ public class CraftItemList : MonoBehaviour
         }
         // Entry 0 is always the first one initialised in this call. Selecting it loads the detail
         // pane for the new list's first part.
-        this.SelectItem(this.itemList[0]);
+        if (this.itemNum > 0)
+        {
+            this.SelectItem(this.itemList[0]);
+        }
     }
     public void InitDetailState()
     {
