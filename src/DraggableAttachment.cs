@@ -255,11 +255,11 @@ public class DraggableAttachment : MonoBehaviour, IDragHandler, IEventSystemHand
         }
     }
     /// <summary>
-    /// Reloads the cached mech only when the selected vehicle id differs from mechIndex.
+    /// Reloads the cached mech when none is loaded yet or the selected vehicle id differs from mechIndex.
     /// </summary>
     protected void CheckMech()
     {
-        if (mechIndex != UIController.Instance.VehicleId)
+        if (mech == null || mechIndex != UIController.Instance.VehicleId)
         {
             mechIndex = UIController.Instance.VehicleId;
             mech = GameMain.Instance.Player.Mechs[mechIndex];
