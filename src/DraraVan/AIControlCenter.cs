@@ -223,8 +223,7 @@ namespace DraraVan
 			{
 				if (!GeneratedAIEntities.ContainsKey(ai.PilotId))
 				{
-					isClean = true;
-					break;
+					continue;
 				}
 
 				if (ai.TeamSetup.Team == team &&
