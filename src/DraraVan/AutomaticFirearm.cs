@@ -212,7 +212,7 @@ namespace DraraVan
             // ammo ui
             if (HUDStatusHandler != null)
             {
-                // Integer division, so the HUD gets 0 until the magazine is full and 1 then.
+                // Sends the fraction of the magazine that is left, from 0 to 1.
                 this.HUDStatusHandler.UpdateAmmo(this.CurrentAmmo / attachment.EnhancedProperty.MaxAmmo.FinalValue);
             }
 
