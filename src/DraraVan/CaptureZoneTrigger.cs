@@ -179,6 +179,11 @@ namespace DraraVan
             }
             else
             {
+                if (IsCaptured == true && State != CaptureState.Captured)
+                {
+                    State = CaptureState.Captured;
+                }
+
                 // The owning team refills a captured zone at 20 points per second, up to 100.
                 if (IsCaptured == true && CurrentProgress < 100)
                 {
