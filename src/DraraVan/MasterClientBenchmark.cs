@@ -109,7 +109,7 @@ namespace DraraVan
 
         void OnApplicationPause(bool paused)
         {
-            if (paused)
+            if (paused && PhotonNetwork.room != null && PhotonNetwork.isMasterClient)
             {
                 Benchmarking(PhotonNetwork.player.ID);
             }
@@ -117,7 +117,7 @@ namespace DraraVan
 
         void OnApplicationFocus(bool focus)
         {
-            if (!focus)
+            if (!focus && PhotonNetwork.room != null && PhotonNetwork.isMasterClient)
             {
                 Benchmarking(PhotonNetwork.player.ID);
             }
