@@ -83,7 +83,7 @@ namespace DraraVan
 
             // Picks uniformly among live parts; Random.Range with int arguments excludes the upper
             // bound.
-            return availableStatus[Random.Range(0, index)];
+            return index > 0 ? availableStatus[Random.Range(0, index)] : null;
         }
 
         private Transform GetNearestTargetableTarget(Targetable[] targets, bool baseOnCamera, bool ignoreDot)
