@@ -32,6 +32,8 @@ namespace DraraVan
 
             // Stores a rate, not an interval: 0.1 s becomes 10 ticks per second.
             this.interval = 1.0f / interval;
+            positionHistory.Clear();
+            lastTick = 0;
             isRecord = true;
             startRecordTime = PhotonNetwork.time;
         }
