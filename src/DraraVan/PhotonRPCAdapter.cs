@@ -54,14 +54,16 @@ namespace DraraVan
         [PunRPC]
         public void ApplyStatus(int statusIndex, int attackViewId, int deltaValue)
         {
-            var attackInfo = PhotonView.Find(attackViewId).GetComponent<MechInfo>();
+            var attackView = PhotonView.Find(attackViewId);
+            var attackInfo = attackView != null ? attackView.GetComponent<MechInfo>() : null;
+            bool isMainPlayer = attackInfo != null && attackInfo.IsMainPlayer;
             if (mechInfo == null || mechInfo.MechStatus.Length == 0)
             {
-                StartCoroutine(DelayApplyStatus(statusIndex, deltaValue, attackInfo.IsMainPlayer));
+                StartCoroutine(DelayApplyStatus(statusIndex, deltaValue, isMainPlayer));
             }
             else
             {
-                _ApplyStatus(statusIndex, attackInfo.IsMainPlayer, deltaValue);
+                _ApplyStatus(statusIndex, isMainPlayer, deltaValue);
             }
         }
 
