@@ -17,6 +17,7 @@ public class EquippableGrids : MonoBehaviour
     [SerializeField]
     private Transform gridParent;
     private Vector3 originParentPos = Vector3.zero;
+    private bool originParentPosRecorded = false;
     /// <summary>
     /// Cell size in local UI units; cell (i, j) sits at (i * 65, j * 65) under gridParent.
     /// </summary>
@@ -38,9 +39,10 @@ public class EquippableGrids : MonoBehaviour
 
         // The first call records the parent's resting position; later calls reset to it in
         // ClearGridDict before shifting again, so offsets never pile up.
-        if (originParentPos == Vector3.zero)
+        if (!this.originParentPosRecorded)
         {
             this.originParentPos = this.gridParent.localPosition;
+            this.originParentPosRecorded = true;
         }
 
         // Destroys the previous cells and restores the parent position, so Setup can be called
