@@ -46,6 +46,8 @@ public class GestureInput : MonoBehaviour
             fingerIDs = new int[MaxNumInputs];
             startFrameCheck = new bool[MaxNumInputs];
             initialTouchPositions = new Vector2[MaxNumInputs];
+            for(int i = 0; i < MaxNumInputs; ++i)
+                fingerIDs[i] = -1;
         }
 
         // Computed only once, so later resolution changes or edits to the percentages have no
