@@ -156,8 +156,8 @@ public class ItemDetailPanel : MonoBehaviour
 
 		if (draggable.Part is Mech.Data.WeaponAttachment)
 		{
-			// Weapons show their level in lvText, so the rarity row is hidden. Nothing here turns
-			// it back on for a later non-weapon part.
+			// Weapons show their level in lvText, so the rarity row is hidden. SetIntStat turns it
+			// back on for a later non-weapon part.
 			levelStat.gameObject.SetActive(false);
 		}
 		else
