@@ -746,14 +746,14 @@ public class LobbyManager : ScreenBase, IPointerDownHandler, IDragHandler, IEndD
         }
         else
         {
-            cameraMinimalX = (int)((mechRoot.GetChild(0).position.x + mechRoot.GetChild(1).position.x) / 2);
-            cameraMaximalX = (int)((mechRoot.GetChild(count - 2).position.x + mechRoot.GetChild(count - 1).position.x) / 2);
+            cameraMinimalX = (int)((mechRoot.GetChild(count - 2).position.x + mechRoot.GetChild(count - 1).position.x) / 2);
+            cameraMaximalX = (int)((mechRoot.GetChild(0).position.x + mechRoot.GetChild(1).position.x) / 2);
 
             // On widescreen the camera starts centred on the second vehicle.
             if (UIController.Instance.IsWidescreen())
                 movementX = (int)mechRoot.GetChild(1).position.x;
             else
-                movementX = cameraMinimalX;
+                movementX = cameraMaximalX;
         }
 
         cameraMovementAmount.Set(movementX, cameraTransform.position.y, cameraTransform.position.z);
