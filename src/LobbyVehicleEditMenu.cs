@@ -87,7 +87,10 @@ public class LobbyVehicleEditMenu : MonoBehaviour
         // Stops any running slide so two coroutines never fight over the height; the new one
         // starts from the current height.
         if (coroutine != null)
+        {
             StopCoroutine(coroutine);
+            coroutine = null;
+        }
 
         if(!immediately)
         {
