@@ -153,6 +153,7 @@ public class LoginControl : MonoBehaviour
         loginBtn.onClick.RemoveListener(ClickDeviceLogin);
         fbLoginBtn.onClick.RemoveListener(ClickFBLogin);
         googleLoginBtn.onClick.RemoveListener(ClickGoogleLogin);
+        GS.GameSparksAvailable -= OnGameSparksAvailableCB;
 
         Instance = null;
     }
@@ -171,6 +172,7 @@ public class LoginControl : MonoBehaviour
         uGUIPanelManager.uGUIManager.instance.SetPanelStateInst("Modal", uGUIPanelManager.PanelState.Hide, true, false, true);
         if (available)
         {
+            GS.GameSparksAvailable -= OnGameSparksAvailableCB;
             GameSparksInitial();
             connectPrompt.SetActive(false);
         }
