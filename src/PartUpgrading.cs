@@ -136,16 +136,18 @@ public class PartUpgrading : MonoBehaviour
     }
 
     /// <summary>
-    /// Any upgrade success stops this counter, whichever part's id it carries.
+    /// An upgrade success stops this counter only when it carries this widget's part id.
     /// </summary>
     void AttachmentSuccess(int playerPartId)
     {
+        if (playerPartId != this.playerPartId) return;
         totalUpgradeTime = -1;
         startCounter = false;
     }
 
     void VehicleSuccess(int playerPartId)
     {
+        if (playerPartId != this.playerPartId) return;
         totalUpgradeTime = -1;
         startCounter = false;
     }
