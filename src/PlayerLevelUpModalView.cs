@@ -65,13 +65,11 @@ public class PlayerLevelUpModalView : ModalBackEvent {
     }
 
     /// <summary>
-    /// On failure, rewards keeps its value from an earlier call; the unlock list is requested
+    /// On failure, rewards is cleared; the unlock list is requested
     /// either way.
     /// </summary>
     private void SetRewards(bool success, RewardData[] datas) {
-        if (success) {
-            rewards = datas;
-        }
+        rewards = success ? datas : null;
 
         GameSparksManager.Instance.GetVehicleShopList(SetUnlockList);
     }
@@ -99,6 +97,7 @@ public class PlayerLevelUpModalView : ModalBackEvent {
                     UnlockTitle title = obj.GetComponent<UnlockTitle>();
                     unlockTitles.Add(title);
                 }
+                unlockTitles[titleIdx].gameObject.SetActive(true);
                 unlockTitles[titleIdx].SetTitle(true);
                 unlockTitles[titleIdx].transform.SetSiblingIndex(itemSiblingIdx);
                 titleIdx++;
@@ -115,6 +114,7 @@ public class PlayerLevelUpModalView : ModalBackEvent {
                 }
 
                 var vehicleData = new Util.VehicleDataAssetCreateRequest(datas[i].MechId, false).CreatedAsset;
+                unlockItems[idx].gameObject.SetActive(true);
                 unlockItems[idx].UnlockVehicle(vehicleData);
                 unlockItems[idx].transform.SetSiblingIndex(itemSiblingIdx);
 
@@ -136,6 +136,7 @@ public class PlayerLevelUpModalView : ModalBackEvent {
                 UnlockTitle title = obj.GetComponent<UnlockTitle>();
                 unlockTitles.Add(title);
             }
+            unlockTitles[titleIdx].gameObject.SetActive(true);
             unlockTitles[titleIdx].SetTitle(false);
             unlockTitles[titleIdx].transform.SetSiblingIndex(itemSiblingIdx);
             titleIdx++;
@@ -152,10 +153,15 @@ public class PlayerLevelUpModalView : ModalBackEvent {
             }
 
             var attachmentData = new Util.EquippableAttachmentDataAssetCreateRequest(craftDatas[i].ID, false).CreatedAsset;
+            unlockItems[idx].gameObject.SetActive(true);
             unlockItems[idx].UnlockAttachment(attachmentData);
             unlockItems[idx].transform.SetSiblingIndex(itemSiblingIdx);
             idx++;
             itemSiblingIdx++;
+        }
+
+        for (int i = titleIdx; i < unlockTitles.Count; i++) {
+            unlockTitles[i].gameObject.SetActive(false);
         }
     }
 
