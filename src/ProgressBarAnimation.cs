@@ -88,7 +88,7 @@ public class ProgressBarAnimation : MonoBehaviour
         // Coroutines cannot run on an inactive object, so the value is set directly instead.
         if (!gameObject.activeInHierarchy)
         {
-            InitProgressValue(current, max);
+            InitProgressValue(current, max, outOfRange);
             return;
         }
 
@@ -116,8 +116,8 @@ public class ProgressBarAnimation : MonoBehaviour
         strBuilder.Length = 0;
         SetValueText(current, max);
         float timer = 0;
-        // The loop ends only when both the width and the number reach their targets exactly. Lerp
-        // clamps at t=1, so this happens once timer reaches duration.
+        // The loop ends only when both the width and the number reach their targets exactly. The
+        // width is set to its target once timer reaches duration, so this happens then.
         while (barSize.x != targetX || lerpText != target)
         {
             timer += Time.deltaTime;
@@ -128,7 +128,7 @@ public class ProgressBarAnimation : MonoBehaviour
 
             if (barSize.x != targetX)
             {
-                lerpValue = Mathf.Lerp(currentX, targetX, timer / duration);
+                lerpValue = timer >= duration ? targetX : Mathf.Lerp(currentX, targetX, timer / duration);
             }
             barSize.Set(lerpValue, bar.BarMask.sizeDelta.y);
             bar.BarMask.sizeDelta = barSize;
