@@ -281,6 +281,7 @@ public class UnEquippedAttachment : DraggableAttachment
 		// The equipped copy now belongs to the layout; clearing the reference stops later drags
 		// here from destroying it.
 		attachmentObj = null;
+		attachmentTransform = null;
 	}
 
 	private void CreateDraggingAttachment(PointerEventData eventData)
