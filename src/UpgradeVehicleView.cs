@@ -76,6 +76,7 @@ public class UpgradeVehicleView : MonoBehaviour
         vehicleData = new Util.VehicleDataAssetCreateRequest(vehicle.Id).CreatedAsset;
 
         timeText.text = GameMain.Instance.Player.PlayerUpgrade.PreviewUpgradeTimeString(id, newLevel);
+        ClearRequirementRoot();
         SetupUpgradeRequirement(newLevel);
 
         float newSpeed = Formula.Calculation(vehicleData.Speed.FormulaId, newLevel, vehicleData.Speed.MaxLevel, vehicleData.Speed.Max, vehicleData.Speed.Min);
