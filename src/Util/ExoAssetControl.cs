@@ -47,6 +47,11 @@ namespace Util {
         /// </summary>
         private string latestManifestCrc = string.Empty;
 
+        /// <summary>
+        /// Set by DownloadAssetBundle when a request fails, so CheckForUpdates keeps the stored CRC.
+        /// </summary>
+        private bool hasDownloadFailed;
+
 
         private void Awake () {
             if (Instance == null) {
@@ -93,15 +98,18 @@ namespace Util {
         public IEnumerator LoadFromFileAsync (string bundleName, bool isCountLoaded = true) {
             // A version in Unity's download cache for the current manifest hash takes precedence
             // over the copy in StreamingAssets.
-            if (IsCached (bundleName, manifest.GetAssetBundleHash (bundleName))) {
+            if (!LoadedAssetBundles.ContainsKey (bundleName) && IsCached (bundleName, manifest.GetAssetBundleHash (bundleName))) {
                 yield return StartCoroutine (DownloadAssetBundle (bundleName, manifest.GetAssetBundleHash (bundleName), isAddToPool: true));
-                yield return StartCoroutine (LoadDependenciesAsync (bundleName));
 
-                if (isCountLoaded) {
-                    cachedDataCount++;
+                if (LoadedAssetBundles.ContainsKey (bundleName)) {
+                    yield return StartCoroutine (LoadDependenciesAsync (bundleName));
+
+                    if (isCountLoaded) {
+                        cachedDataCount++;
+                    }
+
+                    yield break;
                 }
-
-                yield break;
             }
 
             // A bundle already loaded by another path is counted but not loaded again.
@@ -198,6 +206,7 @@ namespace Util {
             // Downloads a bundle only when it is not already cached at the new hash and it either
             // lies past the old bundle count or has a changed hash. The index test assumes new
             // bundles are appended after the old ones.
+            hasDownloadFailed = false;
             for (int i = 0; i < latestManifestNamesListCount; i++) {
                 var newHash = latestManifest.GetAssetBundleHash (latestManifestNames[i]);
                 var currentHash = manifest.GetAssetBundleHash (latestManifestNames[i]);
@@ -218,7 +227,9 @@ namespace Util {
             cloudAssetBundle.Unload (false);
 
             // Persisting the CRC last means an interrupted update is retried on the next launch.
-            PlayerPrefs.SetString ("AssetBundleManifestCRC", latestManifestCrc);
+            if (!hasDownloadFailed) {
+                PlayerPrefs.SetString ("AssetBundleManifestCRC", latestManifestCrc);
+            }
 
             Resources.UnloadUnusedAssets ();
         }
@@ -315,8 +326,8 @@ namespace Util {
 
         /// <summary>
         /// With isAddToPool the downloaded bundle goes into LoadedAssetBundles. Otherwise the
-        /// download only fills Unity's cache for later use. Add throws if the name is already
-        /// present.
+        /// download only fills Unity's cache for later use. A name already present is not added
+        /// again.
         /// </summary>
         private IEnumerator DownloadAssetBundle (string bundleName, Hash128 hash, bool isAddToPool = false) {
             var fullPath = Path.Combine (IxsaNia.Constants.Server.AssetBundleUrl, bundleName);
@@ -326,11 +337,12 @@ namespace Util {
 
                 if (request.isNetworkError || request.isHttpError) {
                     Debug.Log (request.error);
+                    hasDownloadFailed = true;
 
                     yield break;
                 }
 
-                if (isAddToPool) {
+                if (isAddToPool && !LoadedAssetBundles.ContainsKey (bundleName)) {
                     LoadedAssetBundles.Add (bundleName, DownloadHandlerAssetBundle.GetContent(request));
                 }
 
