@@ -60,10 +60,11 @@ public class VehicleItemCard : MonoBehaviour
 		vehicleNameText.text = vehicle.Name;
 		icon.sprite = UIController.Instance.GetStorageIcon(data.MechSetId);
 
-		// No promo when the time left is zero or less; the promo object is not hidden here, so its
-		// own Update closes it once its timer runs out.
+		// No promo when the time left is zero or less; the promo object is closed here so a promo
+		// from an earlier use of this card does not stay visible.
 		if (data.PromoTimeLeft <= 0)
 		{
+			promo.ClosePromo();
 			return;
 		}
 
