@@ -414,6 +414,11 @@ public class VehicleStorageDetail : MonoBehaviour {
     /// </summary>
     private void ClickPreviewGrid()
     {
+        if (currentItemCard == null)
+        {
+            return;
+        }
+
         isModelPreview = false;
         CheckVehicleInfoTab(false);
 
@@ -518,7 +523,7 @@ public class VehicleStorageDetail : MonoBehaviour {
 
         // Re-checks the requirements with the same promo rule as SetRequirement. The button can be
         // enabled even when currency is short.
-        for(int i = 0; i < currentItemCard.VehicleShopData.Requirement.Length; i++)
+        for(int i = 0; currentItemCard.VehicleShopData.Requirement != null && i < currentItemCard.VehicleShopData.Requirement.Length; i++)
         {
             int id = currentItemCard.VehicleShopData.Requirement[i].ID;
             int amount = currentItemCard.VehicleShopData.Requirement[i].Amount;
