@@ -109,6 +109,12 @@ public class LobbyTests
     {
         Assert.True(Game.StartToLobby());
         var ui = UIController.Instance;
+        // A swipe to the right pans the camera along the row (two vehicles and a slot) to the later slots.
+        var camera = Camera.main.transform;
+        float start = camera.position.x;
+        EventSystem.Drag(ui.LobbyManager.gameObject, new Vector2(300f, 300f), new Vector2(450f, 300f));
+        Host.RunSeconds(1f);
+        Assert.InRange(camera.position.x, -50f, start - 5f);
         var mantis = Field<LobbyVehicleEditMenu>(RowLabel("Mantis"), "editMenu");
         var rhino = Field<LobbyVehicleEditMenu>(RowLabel("Rhino"), "editMenu");
 

@@ -315,6 +315,13 @@ public class MatchEndTests
         Assert.Equal(BattleScene.OpponentTeamColor, SceneKit.Get<Text>(zone, "zoneName").color);
         Assert.Equal(1, Room("npc10::Captures"));
         Run(5f);
+        // Contested a moment, the zone is held again once its owner stands there alone.
+        StandIn(mate, "B");
+        Run(0.5f);
+        Assert.Equal(CaptureZoneTrigger.CaptureState.Struggling, trigger.State);
+        mate.transform.position = away;
+        Run(0.5f);
+        Assert.Equal(CaptureZoneTrigger.CaptureState.Captured, trigger.State);
 
         // The teammate takes the zone back: first its progress drains, then it turns neutral.
         enemy.transform.position = -away;

@@ -257,6 +257,12 @@ public class ShopRewardsTests
         Assert.False(Shown(modal));
         Assert.Equal(0, GameMain.Instance.LastReceivedToken);
         Assert.Equal("2", TextOf(UIController.Instance.LobbyManager.TokenChest, "boxNum"));
+
+        // The dialog opened again shows its unlocks again.
+        Player.UpdateRewardLevel(8);
+        Player.CheckLevelUp();
+        Host.RunSeconds(0.5f);
+        Assert.Equal(new[] { "Scorpion", "Scatter" }, modal.GetComponentsInChildren<UnLockItem>().Select(i => TextOf(i, "vehicleNameText") + TextOf(i, "attachmentNameText")));
         Assert.Empty(Host.Errors);
     }
 
