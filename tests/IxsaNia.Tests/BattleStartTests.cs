@@ -13,7 +13,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J24 matchmaking to the battle scene, J25 battle start, J26 bots, through the example's scenes.
+/// Matchmaking to the battle scene, battle start, bots, through the example's scenes.
 /// The helpers (EnterBattle, Bots, Me, Player...) are public for the battle's other tests.
 /// </summary>
 public class BattleStartTests

@@ -12,8 +12,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J27 driving, J28 firing and hits, J29 damage and destruction, J30 skills, J31 weapon abilities,
-/// J32 self-destruct, in the battle the example's scenes build: one bot a team ("npc00" the
+/// Driving, firing and hits, damage and destruction, skills, weapon abilities,
+/// self-destruct, in the battle the example's scenes build: one bot a team ("npc00" the
 /// player's teammate, "npc10" the enemy), the player in the Rhino (a car; its Longshot, Vulcan,
 /// Auto Rifle and Hellfire) or the Mantis (walks; its Scatter, grenade launcher and Auto Missile).
 /// </summary>
@@ -115,7 +115,7 @@ public class CombatTests
         EventSystem.Send(button, EventTriggerType.PointerUp, new PointerEventData());
     }
 
-    // J27 -----------------------------------------------------------------------------------
+    // Driving -------------------------------------------------------------------------------
 
     [Fact]
     public void TheStickDrivesTheCarAndTheCameraFollowsItAndTurnsWithADrag()
@@ -182,7 +182,7 @@ public class CombatTests
         Assert.Empty(Host.Errors);
     }
 
-    // J28 -----------------------------------------------------------------------------------
+    // Firing and hits -----------------------------------------------------------------------
 
     [Fact]
     public void AutoFireAtAnEnemyInRangeTakesTheAimedPartsHitPoints()
@@ -285,7 +285,7 @@ public class CombatTests
         Assert.Empty(Host.Errors);
     }
 
-    // J29 -----------------------------------------------------------------------------------
+    // Damage and destruction ----------------------------------------------------------------
 
     [Fact]
     public void APartAtZeroBreaksOffAndBlastsItsNeighbourAndTheKillGoesToTheLastAttacker()
@@ -375,7 +375,7 @@ public class CombatTests
         Assert.Empty(Host.Errors);
     }
 
-    // J30 -----------------------------------------------------------------------------------
+    // Skills --------------------------------------------------------------------------------
 
     [Fact]
     public void TheSkillButtonCastsAJumpThatCoolsDownBeforeTheNextCast()
@@ -434,7 +434,7 @@ public class CombatTests
         Assert.Empty(Host.Errors);
     }
 
-    // J31 -----------------------------------------------------------------------------------
+    // Weapon abilities ----------------------------------------------------------------------
 
     [Fact]
     public void TheSniperScopeZoomsAndItsFireButtonShootsOneBoostedShot()
@@ -535,7 +535,7 @@ public class CombatTests
         Assert.Empty(Host.Errors);
     }
 
-    // J32 -----------------------------------------------------------------------------------
+    // Self-destruct -------------------------------------------------------------------------
 
     [Fact]
     public void SelfDestructDamagesTheEnemiesInItsRadiusByDistance()

@@ -9,8 +9,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The hangar room through the example's hangar scene: J5 vehicle sheets, J6 equipping parts on the
-/// grid, J7 part and material detail, J8 weapon upgrade, J9 vehicle upgrade, J11 selling a part, and
+/// The hangar room through the example's hangar scene: vehicle sheets, equipping parts on the
+/// grid, part and material detail, weapon upgrade, vehicle upgrade, selling a part, and
 /// the rules they rest on.
 /// </summary>
 public class HangarRoomTests
@@ -122,7 +122,7 @@ public class HangarRoomTests
         Settle();
     }
 
-    // ---- J5 vehicle sheets ----
+    // ---- Vehicle sheets ----
 
     [Fact]
     public void DetailButtonShowsTheVehicleStatsThenItsSkill()
@@ -162,7 +162,7 @@ public class HangarRoomTests
         Assert.Empty(Host.Errors);
     }
 
-    // ---- J6 equip, move and unequip ----
+    // ---- Equip, move and unequip ----
 
     [Fact]
     public void InventoryPartDroppedOnAFreeCellIsEquippedAndBoostsItsNeighbour()
@@ -292,7 +292,7 @@ public class HangarRoomTests
         Assert.Equal(100, vulcan.EnhancedProperty.MaxAmmo.FinalValue);
     }
 
-    // ---- J7 part and material detail ----
+    // ---- Part and material detail ----
 
     [Fact]
     public void TappingAPartShowsItsStatsAndAMaterialItsAmount()
@@ -330,7 +330,7 @@ public class HangarRoomTests
         Assert.Empty(Host.Errors);
     }
 
-    // ---- J8 weapon upgrade ----
+    // ---- Weapon upgrade ----
 
     /// <summary>The Striker's level 2 upgrade as the server starts it: 500 metal and 5 Steel Plates taken, ready in 120 s.</summary>
     static GSData StrikerUpgradeStarted(GSData request)
@@ -474,7 +474,7 @@ public class HangarRoomTests
         Assert.Empty(Host.Errors);
     }
 
-    // ---- J9 vehicle upgrade ----
+    // ---- Vehicle upgrade ----
 
     [Fact]
     public void VehicleUpgradeFromTheBottomBarCountsDownAndFinishes()
@@ -506,7 +506,7 @@ public class HangarRoomTests
         Assert.Empty(Host.Errors);
     }
 
-    // ---- J11 sell a part ----
+    // ---- Sell a part ----
 
     [Fact]
     public void SellingAPartRemovesItAndShowsTheMaterialsReceived()

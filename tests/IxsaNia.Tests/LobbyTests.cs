@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J3 the hangar shell, J4 the lobby's battle row, J10 the lobby's upgrade header, through the example's hangar scene.</summary>
+/// <summary>The hangar shell, the lobby's battle row, the lobby's upgrade header, through the example's hangar scene.</summary>
 public class LobbyTests
 {
     /// <summary>Taps a button the component holds in an inspector field, then runs a frame.</summary>

@@ -11,8 +11,8 @@ using Xunit;
 using static BattleStartTests;
 
 /// <summary>
-/// J33 capture zones, team score and game over, J34 records, "MatchSumUp" and the end screen,
-/// J35 battle messages and emotes, J36 master client and ping, in the battle scene the example builds.
+/// Capture zones, team score and game over, records, "MatchSumUp" and the end screen,
+/// battle messages and emotes, master client and ping, in the battle scene the example builds.
 /// </summary>
 public class MatchEndTests
 {

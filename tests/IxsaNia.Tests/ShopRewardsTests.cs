@@ -9,7 +9,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J14 shop, J15 token chest, J16 level-up and league-up rewards, J17 combat result, from the lobby.</summary>
+/// <summary>Shop, token chest, level-up and league-up rewards, combat result, from the lobby.</summary>
 public class ShopRewardsTests
 {
     /// <summary>Starts to the lobby with the account's answers, edited first (a key's answer as a JObject).</summary>
@@ -61,7 +61,7 @@ public class ShopRewardsTests
 
     static Player Player => GameMain.Instance.Player;
 
-    // J14
+    // Shop
     [Fact]
     public void LobbyShopListsMetalAndSellsItForGems()
     {
@@ -87,7 +87,7 @@ public class ShopRewardsTests
         Assert.Empty(Host.Errors);
     }
 
-    // J14: a limited gem product is checked, then bought through the store and credited by the server.
+    // Shop: a limited gem product is checked, then bought through the store and credited by the server.
     [Fact]
     public void PaidGemPurchaseIsCheckedSentAndCredited()
     {
@@ -181,7 +181,7 @@ public class ShopRewardsTests
         return "{\"CurrentTokens\":" + tokens + ",\"RemainTime\":" + remainTime + ",\"RemainTokens\":" + remainTokens + ",\"ChestPrice\":5}";
     }
 
-    // J15
+    // Token chest
     [Fact]
     public void TokenChestCountsBoxesAndOpensOneShowingTheItems()
     {
@@ -227,7 +227,7 @@ public class ShopRewardsTests
         Assert.False(SceneKit.Get<Text>(lobby.RemainTokenReward, "remainTimeText").gameObject.activeSelf);
     }
 
-    // J16
+    // Level-up and league-up rewards
     [Fact]
     public void LevelRewardIsClaimedShownWithTheUnlocksAndItsTokensFlyToTheChest()
     {
@@ -299,7 +299,7 @@ public class ShopRewardsTests
         Assert.True(SceneKit.Get<Button>(UIController.Instance.LobbyManager, "combatResultButton").gameObject.activeSelf);
     }
 
-    // J17
+    // Combat result
     [Fact]
     public void CombatResultIsClaimedAndPlayedWithItsRewards()
     {

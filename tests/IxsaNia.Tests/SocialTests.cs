@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J18 leaderboard and another player's profile, J19 league table, J20 news, J21 own profile and rename, J22 settings.</summary>
+/// <summary>Leaderboard and another player's profile, league table, news, own profile and rename, settings.</summary>
 public class SocialTests
 {
     const string Board = @"{""scriptData"": {""data"": [

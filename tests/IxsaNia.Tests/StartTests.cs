@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Util;
 using Xunit;
 
-/// <summary>J1 start and data load, J2 sign-in to the hangar, through the example's scenes.</summary>
+/// <summary>Start and data load, sign-in to the hangar, through the example's scenes.</summary>
 public class StartTests
 {
     [Fact]

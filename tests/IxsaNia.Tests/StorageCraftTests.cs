@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J12 the vehicle storage, J13 crafting, through the example's hangar scene.</summary>
+/// <summary>The vehicle storage, crafting, through the example's hangar scene.</summary>
 public class StorageCraftTests
 {
     static void Tap(Component owner, string field)

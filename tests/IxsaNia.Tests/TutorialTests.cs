@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J23 tutorial: the chapter steps for the player's progress, the controller, the search, the extra processes and branches, the progress reports.</summary>
+/// <summary>Tutorial: the chapter steps for the player's progress, the controller, the search, the extra processes and branches, the progress reports.</summary>
 public class TutorialTests
 {
     /// <summary>The server's tutorial progress: (level, chapter, steps) of each unfinished chapter, updated by each report.</summary>
