@@ -251,20 +251,20 @@ namespace DraraVan
                     }
 
                     // 讓 ray 有機會攻擊到玩家
-                    bool isHitFriend = false;
+                    bool isHitMech = false;
                     RaycastHit hit;
                     // Parts are searched for only when this ray first hits a Default-layer object
                     // rather than environment, meaning the line of sight reaches a mech.
                     if (Physics.Raycast(selfPosition, toTarget, out hit, 1000, commonDetectLayer))
                     {
-                        isHitFriend = hit.transform.gameObject.layer == playerLayer;
+                        isHitMech = hit.transform.gameObject.layer == playerLayer;
                     }
 
                     bool isInRange = IsTargetInWeaponRange(aimControl.TargetDistance);
                     fireRangeAssistant.Display(isInRange);
 
                     Status searchedStatus = null;
-                    if (isHitFriend)
+                    if (isHitMech)
                     {
                         // Chooses the target part nearest the view direction within 15 degrees.
                         searchedStatus = searchTargetControl.GetNearestExoPartByAngle(targetMechInfo.MechStatus, 15f, true);

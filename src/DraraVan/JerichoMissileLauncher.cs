@@ -20,15 +20,15 @@ namespace DraraVan
             MasterAudio.PlaySound3DAtVector3AndForget(this.Name, this.muzzle.position);
 
             var jericho = missile.GetComponent<JerichoMissile>();
-            JerichoMissile.SettingPack p = jericho.Settings;
-            p.Velocity = this.attachment.Spec.BulletSpeed;
-            p.LifeTime = this.bulletLifeTime;
-            p.Weapon = this;
-            p.ImpactFX = this.ImpactFX.name;
-            p.Target = this.aimControl.Target;
-            p.Owner = this.Owner.gameObject;
-            p.ExplosionSFX = this.explosionSFXName;
-            p.DelayBulletDespawnTime = this.DelayBulletDespawnTime;
+            JerichoMissile.SettingPack settings = jericho.Settings;
+            settings.Velocity = this.attachment.Spec.BulletSpeed;
+            settings.LifeTime = this.bulletLifeTime;
+            settings.Weapon = this;
+            settings.ImpactFX = this.ImpactFX.name;
+            settings.Target = this.aimControl.Target;
+            settings.Owner = this.Owner.gameObject;
+            settings.ExplosionSFX = this.explosionSFXName;
+            settings.DelayBulletDespawnTime = this.DelayBulletDespawnTime;
            
             jericho.Initialize();
 

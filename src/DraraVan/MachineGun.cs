@@ -48,15 +48,14 @@ namespace DraraVan
 
             // TransformVector applies muzzle rotation and scale, so the ring turns with the gun.
             Vector3 bulletStartPosition = muzzle.position + muzzle.TransformVector(firePositions[positionIndex]);
-            // Despite its name this is a position: the start point pushed one frame of bullet
-            // travel ahead.
-            Vector3 bulletVelocity = bulletStartPosition + muzzle.forward * deltaTime * attachment.Spec.BulletSpeed;
+            // The start point pushed one frame of bullet travel ahead.
+            Vector3 bulletSpawnPosition = bulletStartPosition + muzzle.forward * deltaTime * attachment.Spec.BulletSpeed;
             // Dispersion is a random rotation of up to Spec.Dispersion degrees on each axis,
             // applied before the muzzle rotation.
             Quaternion bulletRotation = Quaternion.Euler(Random.onUnitSphere * attachment.Spec.Dispersion) * muzzle.rotation;
 
             PoolManager.Pools["FX"].Spawn(MuzzleFX, bulletStartPosition, bulletRotation, muzzleHelper.MuzzleFollower);
-            Transform projectObj = PoolManager.Pools["FX"].Spawn(BulletProjectile, bulletVelocity, bulletRotation, null);
+            Transform projectObj = PoolManager.Pools["FX"].Spawn(BulletProjectile, bulletSpawnPosition, bulletRotation, null);
             MasterAudio.PlaySound3DAtVector3AndForget(Name, muzzle.position);
 
             var bullet = projectObj.GetComponent<BulletProjectile>();

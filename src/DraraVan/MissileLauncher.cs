@@ -42,14 +42,14 @@ namespace DraraVan
             muzzleMovement.Set(matrix[0] * -muzzleGap, matrix[1] * -muzzleGap, muzzle.localPosition.z);
             Vector3 bulletStartPosition = muzzle.position + transform.TransformVector(muzzleMovement);
 
-            // A position, not a velocity: the spawn point nudged one frame of travel forward.
-            Vector3 bulletVelocity = bulletStartPosition + muzzle.forward * deltaTime * attachment.Spec.BulletSpeed;
+            // The spawn point nudged one frame of travel forward.
+            Vector3 bulletSpawnPosition = bulletStartPosition + muzzle.forward * deltaTime * attachment.Spec.BulletSpeed;
 
             Quaternion bulletRotation = Quaternion.Euler(Random.onUnitSphere * attachment.Spec.Dispersion) * muzzle.rotation;
 
             PoolManager.Pools["FX"].Spawn(MuzzleFX, muzzle.position, bulletRotation, muzzleHelper.MuzzleFollower);
-            Transform projectObj = PoolManager.Pools["FX"].Spawn(BulletProjectile, bulletVelocity, bulletRotation, null);
-            MasterAudio.PlaySound3DAtVector3AndForget(Name, bulletVelocity);
+            Transform projectObj = PoolManager.Pools["FX"].Spawn(BulletProjectile, bulletSpawnPosition, bulletRotation, null);
+            MasterAudio.PlaySound3DAtVector3AndForget(Name, bulletSpawnPosition);
 
             var missile = projectObj.GetComponent<Missile>();
             var setting = missile.Settings;
@@ -69,11 +69,11 @@ namespace DraraVan
             Transform aimedTarget = aimControl.Target;
 
             Vector3 targetingPos = gunControl.Aim.Position;
-            Vector3 direction = targetingPos - bulletVelocity;
+            Vector3 direction = targetingPos - bulletSpawnPosition;
 
             RaycastHit hit;
             
-            if (Physics.Raycast(bulletVelocity, direction, out hit, attachment.Spec.Range, targetDetectingLayer))
+            if (Physics.Raycast(bulletSpawnPosition, direction, out hit, attachment.Spec.Range, targetDetectingLayer))
             {
                 var tar = hit.transform.GetComponent<Targetable>();
                 

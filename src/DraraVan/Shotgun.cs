@@ -49,18 +49,18 @@ namespace DraraVan
         {
             // Moves the grid origin up and right by one gap, roughly centring a 3x3 grid on the
             // muzzle.
-            var bulletStartPosition = new Vector3(muzzleGap, muzzleGap, 0.0f);
+            var gridOriginOffset = new Vector3(muzzleGap, muzzleGap, 0.0f);
 
             for (int i = 0; i < attachment.Spec.BulletsPerShoot; i++)
             {
                 Vector3 muzzleMovement = new Vector3(matrix[0] * -muzzleGap, matrix[1] * -muzzleGap, 0.0f);
                 // The grid cell is converted to world space by the gun transform, then pushed one
                 // frame of travel ahead.
-                Vector3 bulletVelocity = muzzle.position + transform.TransformVector(bulletStartPosition + muzzleMovement) + muzzle.forward * deltaTime * attachment.Spec.BulletSpeed;
+                Vector3 bulletSpawnPosition = muzzle.position + transform.TransformVector(gridOriginOffset + muzzleMovement) + muzzle.forward * deltaTime * attachment.Spec.BulletSpeed;
 
                 Quaternion bulletRotation = Quaternion.Euler(Random.onUnitSphere * attachment.Spec.Dispersion) * muzzle.rotation;
 
-                Transform projectObj = PoolManager.Pools["FX"].Spawn(BulletProjectile, bulletVelocity, bulletRotation, null);
+                Transform projectObj = PoolManager.Pools["FX"].Spawn(BulletProjectile, bulletSpawnPosition, bulletRotation, null);
 
                 var bullet = projectObj.GetComponent<BulletProjectile>();
 
