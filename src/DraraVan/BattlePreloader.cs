@@ -245,16 +245,16 @@ namespace DraraVan
                 particle.GetComponent<Renderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
             }
 
-            ReserveDisableParticleShadow(sources);
+            DisableParticleShadowRecursively(sources);
         }
 
-        private void ReserveDisableParticleShadow(Transform sources)
+        private void DisableParticleShadowRecursively(Transform sources)
         {
             foreach (Transform child in sources)
             {
                 if (child.childCount > 0)
                 {
-                    ReserveDisableParticleShadow(child);
+                    DisableParticleShadowRecursively(child);
                 }
 
                 var particle = child.GetComponent("ParticleSystem") as ParticleSystem;

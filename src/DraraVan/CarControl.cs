@@ -209,7 +209,7 @@ namespace DraraVan
             var angle = Vector3.SignedAngle(refForward, targetDirection, Vector3.up);
             var normalizedAngle = Mathf.Clamp(angle / 90, -1, 1);
 
-            var before = Vector3.Angle(refBackwad, targetDirection);       
+            var angleFromBackward = Vector3.Angle(refBackwad, targetDirection);       
             // Up to 120 degrees off the heading means forward, and within 30 degrees of straight
             // back means reverse. Anything between keeps the last direction, which stops it
             // flipping back and forth.
@@ -217,7 +217,7 @@ namespace DraraVan
             {
                 this.moveDirection = Direction.Forward;
             }
-            else if (before <= 30)
+            else if (angleFromBackward <= 30)
             {
                 this.moveDirection = Direction.Backward;
             }

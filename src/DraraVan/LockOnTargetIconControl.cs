@@ -57,14 +57,14 @@ namespace DraraVan
             // straight-line distance, so the size matches the perspective scale on screen.
             Vector3 forward = Vector3.Scale(this.cameraTrans.forward, this.noUpVector);
 
-            var xFromCamera = this.Target.position;
-            xFromCamera.y = this.cameraTrans.position.y;
-            var val = xFromCamera - this.cameraTrans.position;
+            var targetAtCameraHeight = this.Target.position;
+            targetAtCameraHeight.y = this.cameraTrans.position.y;
+            var cameraToTarget = targetAtCameraHeight - this.cameraTrans.position;
 
 
-            var angle = Vector3.Angle(forward, val);
+            var angle = Vector3.Angle(forward, cameraToTarget);
 
-            var distance = Vector3.Magnitude(val) * Mathf.Cos(angle * Mathf.Deg2Rad);
+            var distance = Vector3.Magnitude(cameraToTarget) * Mathf.Cos(angle * Mathf.Deg2Rad);
 
             // The target's world size is turned into UI units using the same angle-to-canvas ratio
             // as FireRangeAssistant.

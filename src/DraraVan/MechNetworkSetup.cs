@@ -31,9 +31,9 @@ namespace DraraVan
             var team = (int)photonView.instantiationData[(int)InitDataIndex.Team];
             var spawnPoint = (int)photonView.instantiationData[(int)InitDataIndex.SpawnPoint];
             var pilotId = photonView.instantiationData[(int)InitDataIndex.PilotId].ToString();
-            var aiControl = (bool)photonView.instantiationData[(int)InitDataIndex.IsAI];
+            var isAI = (bool)photonView.instantiationData[(int)InitDataIndex.IsAI];
 
-            if (!aiControl)
+            if (!isAI)
             {
                 info.sender.TagObject = gameObject;
             }
@@ -55,7 +55,7 @@ namespace DraraVan
             }
 
             mRigidbody = GetComponent<Rigidbody>();
-            generateModelJob = StartCoroutine(SetupVehicle(transform, pilotId, mechIndex, team, aiControl));
+            generateModelJob = StartCoroutine(SetupVehicle(transform, pilotId, mechIndex, team, isAI));
             ExobotBattleControl.Instance.TeamCtrl.AddMech(GetComponent<Targetable>(), team, pilotId);
 
             gameObject.name = "Pilot_" + pilotId;
@@ -393,17 +393,17 @@ namespace DraraVan
                 yield return null;
             }
 
-            var resultTeam = (int)PhotonNetwork.player.CustomProperties["Team"] == team;
+            var isTeammate = (int)PhotonNetwork.player.CustomProperties["Team"] == team;
 
-            HUDElement.IndicatorName.color = resultTeam
+            HUDElement.IndicatorName.color = isTeammate
                                                  ? TeamBattleScoreControl.Instance.ColorTeammate
                                                  : TeamBattleScoreControl.Instance.ColorOppomentTeam;
 
-            HUDElement.IndicatorIcon.IconColor = resultTeam
+            HUDElement.IndicatorIcon.IconColor = isTeammate
                                                      ? TeamBattleScoreControl.Instance.ColorTeammate
                                                      : TeamBattleScoreControl.Instance.ColorOppomentTeam;
             
-            HUDElement.OffscreenIndicatorIcon.IconColor = resultTeam
+            HUDElement.OffscreenIndicatorIcon.IconColor = isTeammate
                                                               ? TeamBattleScoreControl.Instance.ColorTeammate
                                                               : TeamBattleScoreControl.Instance.ColorOppomentTeam;
         }

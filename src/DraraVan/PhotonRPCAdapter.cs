@@ -152,16 +152,16 @@ namespace DraraVan
         {
             if (BroadcastMessageControl.Instance != null)
             {
-                bool p = true;
+                bool isAlly = true;
                 if (PhotonNetwork.player != null)
                 {
                     if (PhotonNetwork.player.CustomProperties.ContainsKey("Team"))
                     {
-                        p = (int)PhotonNetwork.player.CustomProperties["Team"] == teamId;
+                        isAlly = (int)PhotonNetwork.player.CustomProperties["Team"] == teamId;
                     }
                 }
 
-                BroadcastMessageControl.Instance.AddMessage(message, p, messageType);
+                BroadcastMessageControl.Instance.AddMessage(message, isAlly, messageType);
             }
         }
 
@@ -170,18 +170,18 @@ namespace DraraVan
         {
             if (BroadcastMessageControl.Instance != null)
             {
-                bool p = true;
+                bool isAlly = true;
                 if (PhotonNetwork.player != null)
                 {
                     if (PhotonNetwork.player.CustomProperties.ContainsKey("Team"))
                     {
-                        p = (int)PhotonNetwork.player.CustomProperties["Team"] == teamId;
+                        isAlly = (int)PhotonNetwork.player.CustomProperties["Team"] == teamId;
                     }
                 }
 
-                if ((emoteCategory == EmotePanelControl.Channel.All) || (emoteCategory == EmotePanelControl.Channel.Team && p))
+                if ((emoteCategory == EmotePanelControl.Channel.All) || (emoteCategory == EmotePanelControl.Channel.Team && isAlly))
                 {
-                    BroadcastMessageControl.Instance.AddMessage(emoteSprite, p, BroadcastMessageControl.MessageType.Emotion);
+                    BroadcastMessageControl.Instance.AddMessage(emoteSprite, isAlly, BroadcastMessageControl.MessageType.Emotion);
                 }
             }
         }

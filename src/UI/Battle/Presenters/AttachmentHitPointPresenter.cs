@@ -150,10 +150,10 @@ namespace UI.Battle.Presenters
                                 PlayerRecordControl.Instance.AddKill(killerInfo.PilotId);
                                 // The broadcast text is the killer's and victim's player names
                                 // joined by "[-]".
-                                var killerPlayfab = string.Format("{0}[-]{1}",
+                                var killMessage = string.Format("{0}[-]{1}",
                                     killerInfo.Data.PlayerName,
                                     mechInfo.Data.PlayerName);
-                                paramters.NetworkView.RPC("BroadcastMessage", PhotonTargets.All, killerInfo.Data.Team, killerPlayfab, BroadcastMessageType.Kill);
+                                paramters.NetworkView.RPC("BroadcastMessage", PhotonTargets.All, killerInfo.Data.Team, killMessage, BroadcastMessageType.Kill);
                             }
 
                             PlayerRecordControl.Instance.ResetKillStreakCount(mechInfo.Data.PilotData.PilotId);
