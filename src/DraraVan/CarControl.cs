@@ -385,15 +385,13 @@ namespace DraraVan
 
         private void CarAirBalance()
         {
-            var state = false;
             if (Mathf.Approximately(Time.timeScale, 0) || this.rootTransform == null)
             {
                 return;
             }
             // Front-to-back pitch is corrected only while all four corner wheels are off the
             // ground.
-            if (!(state |
-                this.frontAxle.leftWheel.IsGrounded |
+            if (!(this.frontAxle.leftWheel.IsGrounded |
                 this.frontAxle.rightWheel.IsGrounded |
                 this.backAxle.leftWheel.IsGrounded |
                 this.backAxle.rightWheel.IsGrounded))

@@ -36,7 +36,7 @@ namespace DraraVan
             // quarter; set after Initialize because the count comes from it.
             this.weaponDamageModifier = 1f / jericho.SubMissileCount;
 
-            var muzzleHelper = PoolManager.Pools["FX"].Spawn(this.MuzzleFX, this.muzzle.position, 
+            PoolManager.Pools["FX"].Spawn(this.MuzzleFX, this.muzzle.position, 
                 Quaternion.LookRotation(Quaternion.AngleAxis(jericho.LaunchAngle, -this.muzzle.right) * this.muzzle.forward));
         }
     }

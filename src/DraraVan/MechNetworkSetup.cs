@@ -374,8 +374,7 @@ namespace DraraVan
             mechInfo.Data.Mechs = MatchmakingControl.Instance.PlayerMechs[pilotId];
             mechInfo.Data.PlayerName = MatchmakingControl.Instance.PlayerNames[pilotId];
 
-            var vehicleDefinition = mechSetup.GetComponent<VehicleDefinition>();
-            mechInfo.Definition = vehicleDefinition;
+            mechInfo.Definition = mechSetup.GetComponent<VehicleDefinition>();
         }
 
         private IEnumerator SetupHUD(HUDNavigationElement HUDElement, string playerName, int team)

@@ -232,12 +232,11 @@ namespace UI.Battle.Presenters
                         {
                             // The other team wins: team 0 gives 1, any other team gives 0.
                             var teamIndex = (mechInfo.Data.Team == 0) ? 1 : 0;
-                            var result = BattleEndUIControl.ResultType.EliminatedEnemies;
 
                             TeamBattleScoreControl.Instance.photonView.RPC("GameOver",
                                 PhotonTargets.AllBuffered,
                                 teamIndex,
-                                result
+                                BattleEndUIControl.ResultType.EliminatedEnemies
                                 );
 
                         }
