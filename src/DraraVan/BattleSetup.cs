@@ -39,7 +39,7 @@ namespace DraraVan
             GameObject.FindWithTag("Main UI").transform.Find("Canvas/LowerRightButtons/SkillButton").gameObject.SetActive(false);
 
             GameObject.FindWithTag("Main UI").transform.Find("Canvas/Destruct Warning").GetComponent<DestructWarningControl>().DisableControlButton();
-            gameTimeControl.InitCountTimerText(600); // 10 mins
+            gameTimeControl.InitCountTimerText(Constants.DefaultGameTime); // 10 mins
             TeamBattleScoreControl.Instance.SetupStartScore(1000);
             TeamBattleScoreControl.Instance.SetupGoalScore(0);
 

@@ -109,11 +109,11 @@ namespace DraraVan
                     targetInfoCache[owner].MechStatus[statusIndex].HitPoint.Value -= damage;
                     if (DamageTextGenerator.Instance != null)
                     {
-                        // Damage text type is 0 for a SpaceEntityStatus part and 1 for any other
-                        // part.
-                        DamageTextGenerator.DamageTarget damageTarget = (DamageTextGenerator.DamageTarget)(targetInfoCache[owner].MechStatus[statusIndex] is SpaceEntityStatus
-                                                                                                               ? 0
-                                                                                                               : 1);
+                        // Damage text type is Vehicle for a SpaceEntityStatus part and Attachment for
+                        // any other part.
+                        DamageTextGenerator.DamageTarget damageTarget = targetInfoCache[owner].MechStatus[statusIndex] is SpaceEntityStatus
+                                                                            ? DamageTextGenerator.DamageTarget.Vehicle
+                                                                            : DamageTextGenerator.DamageTarget.Attachment;
                         DamageTextGenerator.Instance.Spawn(damage, hitPos, (int)damageTarget);
                     }
                 }

@@ -133,8 +133,8 @@ namespace DraraVan
         {
             // Trims the 0.3 second cast delay by the network lag, e.g. a cast sent 0.1 s ago waits
             // 0.2 s; the wait is clamped to 0..0.3, but the unclamped value goes to the skills.
-            float reduceTime = 0.3f - (float)(PhotonNetwork.time - castTime);
-            float waitTime = Mathf.Clamp(reduceTime, 0f, 0.3f);
+            float reduceTime = Constants.CastSkillTime - (float)(PhotonNetwork.time - castTime);
+            float waitTime = Mathf.Clamp(reduceTime, 0f, Constants.CastSkillTime);
             this.waitForSeconds = new WaitForSeconds(waitTime);
             StartCoroutine(DelayCastSkill(reduceTime));
         }

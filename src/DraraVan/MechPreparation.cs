@@ -36,7 +36,7 @@ namespace DraraVan
 
             preparationCountDownControl.StartCountdown(10f, () =>
             {
-                gameTimeControl.StartCountdown(600f, ()=>
+                gameTimeControl.StartCountdown(Constants.DefaultGameTime, ()=>
                 {
                     if (PhotonNetwork.isMasterClient)
                     {
