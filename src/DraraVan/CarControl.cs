@@ -209,7 +209,7 @@ namespace DraraVan
             var angle = Vector3.SignedAngle(refForward, targetDirection, Vector3.up);
             var normalizedAngle = Mathf.Clamp(angle / 90, -1, 1);
 
-            var before = Vector3.Angle(refBackwad, targetDirection);       
+            var angleFromBackward = Vector3.Angle(refBackwad, targetDirection);       
             // Up to 120 degrees off the heading means forward, and within 30 degrees of straight
             // back means reverse. Anything between keeps the last direction, which stops it
             // flipping back and forth.
@@ -217,7 +217,7 @@ namespace DraraVan
             {
                 this.moveDirection = Direction.Forward;
             }
-            else if (before <= 30)
+            else if (angleFromBackward <= 30)
             {
                 this.moveDirection = Direction.Backward;
             }
@@ -385,15 +385,13 @@ namespace DraraVan
 
         private void CarAirBalance()
         {
-            var state = false;
             if (Mathf.Approximately(Time.timeScale, 0) || this.rootTransform == null)
             {
                 return;
             }
             // Front-to-back pitch is corrected only while all four corner wheels are off the
             // ground.
-            if (!(state |
-                this.frontAxle.leftWheel.IsGrounded |
+            if (!(this.frontAxle.leftWheel.IsGrounded |
                 this.frontAxle.rightWheel.IsGrounded |
                 this.backAxle.leftWheel.IsGrounded |
                 this.backAxle.rightWheel.IsGrounded))

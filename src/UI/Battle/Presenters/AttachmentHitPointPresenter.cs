@@ -150,10 +150,10 @@ namespace UI.Battle.Presenters
                                 PlayerRecordControl.Instance.AddKill(killerInfo.PilotId);
                                 // The broadcast text is the killer's and victim's player names
                                 // joined by "[-]".
-                                var killerPlayfab = string.Format("{0}[-]{1}",
+                                var killMessage = string.Format("{0}[-]{1}",
                                     killerInfo.Data.PlayerName,
                                     mechInfo.Data.PlayerName);
-                                paramters.NetworkView.RPC("BroadcastMessage", PhotonTargets.All, killerInfo.Data.Team, killerPlayfab, BroadcastMessageType.Kill);
+                                paramters.NetworkView.RPC("BroadcastMessage", PhotonTargets.All, killerInfo.Data.Team, killMessage, BroadcastMessageType.Kill);
                             }
 
                             PlayerRecordControl.Instance.ResetKillStreakCount(mechInfo.Data.PilotData.PilotId);
@@ -232,12 +232,11 @@ namespace UI.Battle.Presenters
                         {
                             // The other team wins: team 0 gives 1, any other team gives 0.
                             var teamIndex = (mechInfo.Data.Team == 0) ? 1 : 0;
-                            var result = BattleEndUIControl.ResultType.EliminatedEnemies;
 
                             TeamBattleScoreControl.Instance.photonView.RPC("GameOver",
                                 PhotonTargets.AllBuffered,
                                 teamIndex,
-                                result
+                                BattleEndUIControl.ResultType.EliminatedEnemies
                                 );
 
                         }
