@@ -367,20 +367,20 @@ public class DraggingAttachment : DraggableAttachment
             for (int i = 0; i < enhancedAttachment.Length; i++)
             {
                 bool show = false;
-                var buffList = enhancedAttachment[i];
+                var enhancedEntry = enhancedAttachment[i];
 
                 // Only bonuses that help count; for ReloadTime that means a negative value.
-                if (buffList.EnhancedValue.Armor > 0 ||
-                    buffList.EnhancedValue.Attack > 0 ||
-                    buffList.EnhancedValue.ReloadTime < 0 ||
-                    buffList.EnhancedValue.Ammo > 0)
+                if (enhancedEntry.EnhancedValue.Armor > 0 ||
+                    enhancedEntry.EnhancedValue.Attack > 0 ||
+                    enhancedEntry.EnhancedValue.ReloadTime < 0 ||
+                    enhancedEntry.EnhancedValue.Ammo > 0)
                 {
                     show = true;
                 }
 
                 if (show == true)
                 {
-                    Transform target = UIController.Instance.HangarScreen.PartsLayoutManager.GetEquippedTransform(buffList.PlayerPartId);
+                    Transform target = UIController.Instance.HangarScreen.PartsLayoutManager.GetEquippedTransform(enhancedEntry.PlayerPartId);
                     // Parts that are not on the layout are skipped, and index does not advance for
                     // them.
                     if (target == null)
@@ -403,7 +403,7 @@ public class DraggingAttachment : DraggableAttachment
                     }
 
                     this.enhancedAnims[index].transform.position = target.position;
-                    this.enhancedAnims[index].ShowEnhancedInfo(buffList.EnhancedValue);
+                    this.enhancedAnims[index].ShowEnhancedInfo(enhancedEntry.EnhancedValue);
 
                     index++;
                 }

@@ -82,12 +82,12 @@ public class EmotePanelControl : MonoBehaviour
     {
         message.Remove(0, message.Length);
         var teamInt = 0;
-        var teamString = GameMain.Instance.Player.PlayerName;
+        var senderName = GameMain.Instance.Player.PlayerName;
         // The cast throws if the local player has no integer "Team" property set.
         teamInt = (int)PhotonNetwork.player.CustomProperties["Team"];
         // The message is the sender's name, the keyword and the sprite name, so receivers show
         // the name and find the emote by sprite name.
-        message.Append(teamString).Append(emoteKeyword).Append(emoteImage.sprite.name);
+        message.Append(senderName).Append(emoteKeyword).Append(emoteImage.sprite.name);
 
         if (photonView != null)
         {

@@ -66,30 +66,30 @@ public class EquippableGrids : MonoBehaviour
         Image image = null;
 
         #region CaculateEdgeXY
-        int aXI = gridState.GetLength(0);
-        int bYI = gridState.GetLength(1);
+        int sizeX = gridState.GetLength(0);
+        int sizeY = gridState.GetLength(1);
 
         // The grid is drawn with its top cell at the parent's resting point; the left side also
         // grows leftward. Example: a 3x4 layout moves the parent by -130 in x and -195 in y.
         if (this.side == EquipSide.Left)
         {
             this.gridParent.localPosition =
-            new Vector3(this.gridParent.localPosition.x - (unit * (aXI - 1)),
-                        this.gridParent.localPosition.y - (unit * (bYI - 1)),
+            new Vector3(this.gridParent.localPosition.x - (unit * (sizeX - 1)),
+                        this.gridParent.localPosition.y - (unit * (sizeY - 1)),
                         this.gridParent.localPosition.z);
         }
         else
         {
             this.gridParent.localPosition =
             new Vector3(this.gridParent.localPosition.x,
-                        this.gridParent.localPosition.y - (unit * (bYI - 1)),
+                        this.gridParent.localPosition.y - (unit * (sizeY - 1)),
                         this.gridParent.localPosition.z);
         }
         #endregion
 
-        for (int i = 0; i < aXI; i++)
+        for (int i = 0; i < sizeX; i++)
         {
-            for (int j = 0; j < bYI; j++)
+            for (int j = 0; j < sizeY; j++)
             {
                 // Inactive cells get no image and no dictionary entry, so later lookups must check
                 // ContainsKey.

@@ -126,14 +126,14 @@ public class GameSparksManager : MonoBehaviour
     {
 		if (response.HasErrors)
 		{
-			string v = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
+			string errorMsg = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
 			if(response.Errors.JSON.Contains("timeout"))
             {
-				LoginControl.Instance.ShowMessage(v, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
+				LoginControl.Instance.ShowMessage(errorMsg, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
             }
             else
             {
-				LoginControl.Instance.ShowMessage(v, null, null);
+				LoginControl.Instance.ShowMessage(errorMsg, null, null);
 				
 			}
 
@@ -151,10 +151,10 @@ public class GameSparksManager : MonoBehaviour
 		Debug.Log("CheckVersionCB");
 		if (response.HasErrors)
 		{
-			string v = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
+			string errorMsg = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
 			if (response.Errors.JSON.Contains("timeout"))
 			{
-				LoginControl.Instance.ShowMessage(v, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
+				LoginControl.Instance.ShowMessage(errorMsg, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
 			}
 			else
 			{
@@ -303,8 +303,8 @@ public class GameSparksManager : MonoBehaviour
     {
 		yield return null;
 
-		var DATA = response.ScriptData;
-		var items = DATA.GetGSDataList("inventory");
+		var scriptData = response.ScriptData;
+		var items = scriptData.GetGSDataList("inventory");
 		
 		var settings = new JsonSerializerSettings
 		{
@@ -349,7 +349,7 @@ public class GameSparksManager : MonoBehaviour
 			GameMain.Instance.Player.SetInventoryParts(equippableList.ToArray());
 		}
 
-		items = DATA.GetGSDataList("items");
+		items = scriptData.GetGSDataList("items");
 		if (items != null)
 		{
 			var itemList = new List<Item>();
@@ -388,8 +388,8 @@ public class GameSparksManager : MonoBehaviour
 	{
 		if (response.HasErrors)
 		{
-			string v = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
-			LoginControl.Instance.ShowMessage(v, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
+			string errorMsg = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
+			LoginControl.Instance.ShowMessage(errorMsg, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
 
 			return;
 		}
@@ -1532,11 +1532,11 @@ public class GameSparksManager : MonoBehaviour
 				}
 			}
 
-			int? league = response.ScriptData.GetInt("district");
+			int? district = response.ScriptData.GetInt("district");
 			int? myRank = response.ScriptData.GetInt("myRank");
 
 			if (callback != null)
-				callback(dataList.ToArray(), league, myRank);
+				callback(dataList.ToArray(), district, myRank);
 
 			ConnectLoadingScreen.Instance.LoadingCompleted();
 		});

@@ -126,17 +126,17 @@ public class InventoryManager : MonoBehaviour
 	/// <summary>
 	/// Grid (-1,-1) means unequipped. A card is added only if the part is unequipped and none is
 	/// showing, and removed only if equipped while a card is showing. FirstOrDefault may return
-	/// null, and e is used without a check, so the id must exist in InventoryParts.
+	/// null, and part is used without a check, so the id must exist in InventoryParts.
 	/// </summary>
 	public void CheckEquippedPart(int playerPartId)
 	{
-		EquippableAttachment e = GameMain.Instance.Player.InventoryParts.Where((EquippableAttachment x) => x.PlayerPartId == playerPartId).FirstOrDefault();
+		EquippableAttachment part = GameMain.Instance.Player.InventoryParts.Where((EquippableAttachment x) => x.PlayerPartId == playerPartId).FirstOrDefault();
 		UnEquippedAttachment unEquippedAttachment = inventoryAttachmentList.Where((UnEquippedAttachment x) => x.Part != null && x.Part.PlayerPartId == playerPartId && x.gameObject.activeInHierarchy).FirstOrDefault();
-		if (e.EquippedGrid.X == -1 && e.EquippedGrid.Y == -1 && unEquippedAttachment == null)
+		if (part.EquippedGrid.X == -1 && part.EquippedGrid.Y == -1 && unEquippedAttachment == null)
 		{
-			AddAttachment(e);
+			AddAttachment(part);
 		}
-		else if (e.EquippedGrid.X != -1 && e.EquippedGrid.Y != -1 && unEquippedAttachment != null)
+		else if (part.EquippedGrid.X != -1 && part.EquippedGrid.Y != -1 && unEquippedAttachment != null)
 		{
 			RemoveAttachment(unEquippedAttachment);
 		}
@@ -347,13 +347,13 @@ public class InventoryManager : MonoBehaviour
 
 	private void CheckInventoryState()
 	{
-		bool flag = currentType == InventoryType.Attachment;
-		attachmentOnObj.SetActive(flag);
-		materialOnObj.SetActive(!flag);
-		attachmentIcon.color = ((!flag) ? IxsaNia.Constants.Color.DarkTextColor : UnityEngine.Color.white);
-		materialIcon.color = ((!flag) ? UnityEngine.Color.white : IxsaNia.Constants.Color.DarkTextColor);
-		attachmentBtnText.color = ((!flag) ? IxsaNia.Constants.Color.DarkTextColor : UnityEngine.Color.white);
-		materialBtnText.color = ((!flag) ? UnityEngine.Color.white : IxsaNia.Constants.Color.DarkTextColor);
+		bool isAttachmentTab = currentType == InventoryType.Attachment;
+		attachmentOnObj.SetActive(isAttachmentTab);
+		materialOnObj.SetActive(!isAttachmentTab);
+		attachmentIcon.color = ((!isAttachmentTab) ? IxsaNia.Constants.Color.DarkTextColor : UnityEngine.Color.white);
+		materialIcon.color = ((!isAttachmentTab) ? UnityEngine.Color.white : IxsaNia.Constants.Color.DarkTextColor);
+		attachmentBtnText.color = ((!isAttachmentTab) ? IxsaNia.Constants.Color.DarkTextColor : UnityEngine.Color.white);
+		materialBtnText.color = ((!isAttachmentTab) ? UnityEngine.Color.white : IxsaNia.Constants.Color.DarkTextColor);
 	}
 
 	private void UpgradeCompletedEvent(int playerPartId)

@@ -63,14 +63,14 @@ public class ItemUpgradeModal : ModalBackEvent
     /// Weapon or Tool
     /// </summary>
     /// <param name="dataId"></param>
-    public void SetItemUpgradeInfo(int dataId, int playerId, int nextLevel)
+    public void SetItemUpgradeInfo(int dataId, int playerPartId, int nextLevel)
     {
         // Toggle the item/vehicle halves first so a reopened dialog never shows the other kind's
         // stale image or stats.
         CheckUpgradeItem(false);
 
         id = dataId;
-        playerPartId = playerId;
+        this.playerPartId = playerPartId;
         nextLv = nextLevel;
 
         item = new Util.EquippableAttachmentDataAssetCreateRequest(dataId).CreatedAsset;
@@ -124,12 +124,12 @@ public class ItemUpgradeModal : ModalBackEvent
     /// Vehicle
     /// </summary>
     /// <param name="dataId"></param>
-    public void SetVehicleUpgradeInfo(int dataId, int playerId, int nextLevel)
+    public void SetVehicleUpgradeInfo(int dataId, int playerPartId, int nextLevel)
     {
         CheckUpgradeItem(true);
 
         id = dataId;
-        playerPartId = playerId;
+        this.playerPartId = playerPartId;
         nextLv = nextLevel;
 
         vehicle = new Util.VehicleDataAssetCreateRequest(dataId).CreatedAsset;
@@ -316,19 +316,19 @@ public class ItemUpgradeModal : ModalBackEvent
             return;
         }
 
-        var instValue = response.ScriptData;
+        var scriptData = response.ScriptData;
 
         // Missing fields in the script data fall back to 0 or false instead of throwing.
-        int playerPartId = instValue.GetInt("playerPartId").HasValue == false ?
-            0 : instValue.GetInt("playerPartId").Value;
+        int playerPartId = scriptData.GetInt("playerPartId").HasValue == false ?
+            0 : scriptData.GetInt("playerPartId").Value;
 
-        int dataId = instValue.GetInt("DataId") == null ? 0 : instValue.GetInt("DataId").Value;
-        long endTime = !instValue.GetLong("endTime").HasValue
+        int dataId = scriptData.GetInt("DataId") == null ? 0 : scriptData.GetInt("DataId").Value;
+        long endTime = !scriptData.GetLong("endTime").HasValue
             ? 0
-            : instValue.GetLong("endTime").Value;
+            : scriptData.GetLong("endTime").Value;
 
-        bool instant = instValue.GetBoolean("freeInstant").HasValue ?
-            instValue.GetBoolean("freeInstant").Value : false;
+        bool instant = scriptData.GetBoolean("freeInstant").HasValue ?
+            scriptData.GetBoolean("freeInstant").Value : false;
 
 
         // The analytics event is sent even when DataId was missing, so it can read

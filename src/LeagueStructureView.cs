@@ -40,7 +40,7 @@ public class LeagueStructureView : MonoBehaviour
         }
 
         // Each tier groups 5 leagues: leagues 1-5 are tier 1, 6-10 tier 2, so league 7 gives 2.
-        var cao = (int)System.Math.Ceiling((double)GameMain.Instance.Player.League / (double)5);
+        var currentTier = (int)System.Math.Ceiling((double)GameMain.Instance.Player.League / (double)5);
         var league = 1;
 
         for (int i = 0; i < items.Length; i++)
@@ -53,7 +53,7 @@ public class LeagueStructureView : MonoBehaviour
                 rpMin = leagueStructData.StructData[league].LowerRank;
             }
 
-            items[i].Init(rpMin, cao);
+            items[i].Init(rpMin, currentTier);
             league += 5;
         }
 

@@ -175,24 +175,24 @@ namespace IxsaNia
 		/// </summary>
 		public void AssignOriginalMaterial(GameObject from, GameObject to)
 		{
-			Renderer[] retrieves = from.GetComponentsInChildren<Renderer>(),
+			Renderer[] sourceRenderers = from.GetComponentsInChildren<Renderer>(),
 				targets = to.GetComponentsInChildren<Renderer>();
 
-			for (int len = retrieves.Length, i = 0; i < len; i++)
+			for (int len = sourceRenderers.Length, i = 0; i < len; i++)
 			{
-				Material[] mts = targets[i].materials;
-				Material[] rmts = retrieves[i].materials;
-				for (int length = rmts.Length, j = 0; j < length; j++)
+				Material[] targetMaterials = targets[i].materials;
+				Material[] sourceMaterials = sourceRenderers[i].materials;
+				for (int length = sourceMaterials.Length, j = 0; j < length; j++)
 				{
 					// The first material seen for a name is cached, and later parts with that name
 					// reuse it.
-					if (!materialPool.ContainsKey(rmts[j].name))
+					if (!materialPool.ContainsKey(sourceMaterials[j].name))
 					{
-						materialPool.Add(rmts[j].name, rmts[j]);
+						materialPool.Add(sourceMaterials[j].name, sourceMaterials[j]);
 					}
-					mts[j] = materialPool[rmts[j].name];
+					targetMaterials[j] = materialPool[sourceMaterials[j].name];
 				}
-				targets[i].materials = mts;
+				targets[i].materials = targetMaterials;
 			}
 		}
 	}

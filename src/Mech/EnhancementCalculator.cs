@@ -91,7 +91,7 @@ public static class EnhancementCalculator
 		{
 			int xLen = enhancers.GetLength(0);
 			int yLen = enhancers.GetLength(1);
-			var enhancerDict = new System.Collections.Generic.HashSet<int>();
+			var appliedEnhancerIds = new System.Collections.Generic.HashSet<int>();
 			// Grids is cloned because offsets are added to each cell below. Adding them in place
 			// would shift the attachment's own shape on every call.
 			var listGrid = (GridAxis[])attachment.Grids.Clone();
@@ -116,12 +116,12 @@ public static class EnhancementCalculator
 					continue;
 				}
 
-				for (int idx = enhancers[listGrid[axisIdx].X, listGrid[axisIdx].Y].Count, i = 0; i < idx; i++)
+				for (int count = enhancers[listGrid[axisIdx].X, listGrid[axisIdx].Y].Count, i = 0; i < count; i++)
 				{
 					var enhancer = enhancers[listGrid[axisIdx].X, listGrid[axisIdx].Y][i];
 					// An enhancer that covers several cells of the same attachment applies only
 					// once per attachment. The set is keyed by EnhancerId.
-					if (enhancerDict.Contains(enhancer.EnhancerId))
+					if (appliedEnhancerIds.Contains(enhancer.EnhancerId))
 					{
 						continue;
 					}
@@ -191,11 +191,11 @@ public static class EnhancementCalculator
 					// EnhancedAttachmentList is a HashSet of structs, so an identical part id with
 					// identical values is stored once.
 					enhancer.EnhancedAttachmentList.Add(new EnhancedAttachment(attachment.PlayerPartId, info));
-					enhancerDict.Add(enhancer.EnhancerId);
+					appliedEnhancerIds.Add(enhancer.EnhancerId);
 					
 				}
 			}
-			enhancerDict.Clear();
+			appliedEnhancerIds.Clear();
 		}
 		attachment.EnhancedProperty.MaxArmor.FinalValue = attachment.EnhancedProperty.MaxArmor.OriginalValue + attachment.EnhancedProperty.MaxArmor.EnhanceValue;
 		// From here armor, atk, ammo and reloadTime become new minus previous. A call with
@@ -239,7 +239,7 @@ public static class EnhancementCalculator
             vehicle.VehicleEnhancements = new System.Collections.Generic.List<EquippableAttachment>();
         }
 
-		for (int  enhanceIndex = vehicle.VehicleEnhancements.Count, idx = 0; idx < enhanceIndex; idx++)
+		for (int  enhancementCount = vehicle.VehicleEnhancements.Count, idx = 0; idx < enhancementCount; idx++)
 		{
 			var enhancement = vehicle.VehicleEnhancements[idx];
             for (int enhanceAttributeIdx = 0; enhanceAttributeIdx < enhancement.VehicleEnhancement.Enhancements.Length; enhanceAttributeIdx++)
