@@ -35,7 +35,7 @@ public class EnhancedAnim : MonoBehaviour
 		List<Enhanced> list = new List<Enhanced>();
 		if (value.Armor > 0f)
 		{
-			list.Add(new Enhanced("armor", (float)Mathf.Floor(value.Armor)));
+			list.Add(new Enhanced("armor", Mathf.Floor(value.Armor)));
 		}
 		if (value.Attack > 0f)
 		{

@@ -26,7 +26,7 @@ public class GSDataUtil
             // The asset is created from DataId first, then JsonData overwrites its fields, so
             // server values replace the asset defaults.
             playerMechs[i].Vehicle =
-                new VehicleDataAssetCreateRequest(playerVehicles[i].DataId, false).CreatedAsset as MechVehicle;
+                new VehicleDataAssetCreateRequest(playerVehicles[i].DataId, false).CreatedAsset;
             JsonConvert.PopulateObject(playerVehicles[i].JsonData, playerMechs[i].Vehicle);
             List<GSData> attachmentList = mechList[i].GetGSDataList("attachments");
 
@@ -35,8 +35,7 @@ public class GSDataUtil
                 PlayerAttachment playerAttachment =
                     JsonConvert.DeserializeObject<PlayerAttachment>(attachmentList[j].JSON, settings);
                 EquippableAttachment attachment =
-                    new EquippableAttachmentDataAssetCreateRequest(playerAttachment.DataId, false).CreatedAsset as
-                        EquippableAttachment;
+                    new EquippableAttachmentDataAssetCreateRequest(playerAttachment.DataId, false).CreatedAsset;
                 JsonConvert.PopulateObject(playerAttachment.JsonData, attachment);
 
                 // Checked once per attachment, before each connect; a mech with an empty

@@ -118,8 +118,7 @@ public class GameSparksManager : MonoBehaviour
 
     public void GetPlayerInfo()
 	{
-        AccountDetailsRequest req2 = new AccountDetailsRequest();
-        req2.Send(OnPlayerInfoResponse);
+        new AccountDetailsRequest().Send(OnPlayerInfoResponse);
     }
 
     void OnPlayerInfoResponse(AccountDetailsResponse response)

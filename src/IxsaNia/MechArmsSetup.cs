@@ -37,8 +37,7 @@ namespace IxsaNia
 			// stay mirrored.
 			AttachToMech(Right, part);
 			// The X axis is flipped from the far edge: width 4 and X 1 give 8 - 2 = 6.
-			float m = matrixWidth * this.baseUnit;
-			part.localPosition = new Vector3(m - grid.X * this.baseUnit, grid.Y * this.baseUnit, 0);
+			part.localPosition = new Vector3(matrixWidth * this.baseUnit - grid.X * this.baseUnit, grid.Y * this.baseUnit, 0);
 		}
 
 		public void AttachToRight(Transform part, GridAxis grid)
