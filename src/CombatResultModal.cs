@@ -51,22 +51,22 @@ public class CombatResultModal : ModalBackEvent
         {
             // Ids 1, 3, 11 and 12 are shown as counters or the experience bar; every other id
             // becomes a reward item card, and ids above 40000 are also logged as material.
-            if (rewards[i].Id == 1)
+            if (rewards[i].Id == (int)IxsaNia.CurrencyType.Metal)
             {
                 GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, "Metal", rewards[i].Amount, "Reward", "CombatResult");
                 this.receiveMetal = rewards[i].Amount;
             }
-            else if (rewards[i].Id == 3)
+            else if (rewards[i].Id == (int)IxsaNia.CurrencyType.Token)
             {
                 GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, "Token", rewards[i].Amount, "Reward", "CombatResult");
                 this.receiveTokens = rewards[i].Amount;
                 GameMain.Instance.LastReceivedToken = this.receiveTokens;
             }
-            else if (rewards[i].Id == 11)
+            else if (rewards[i].Id == (int)IxsaNia.CurrencyType.XP)
             {
                 PlayerExpInfo(rewards[i].Amount, result);
             }
-            else if (rewards[i].Id == 12)
+            else if (rewards[i].Id == (int)IxsaNia.CurrencyType.RankPoints)
             {
                 this.receiveRP = rewards[i].Amount;
             }

@@ -404,13 +404,13 @@ public class CraftItemDetail : MonoBehaviour
             // SetRequirement use the same split.
             if (id < 1000)
             {
-                if (id == 1)
+                if (id == (int)CurrencyType.Metal)
                 {
                     value = Math.Abs(GameMain.Instance.Player.Metal - amount);
                     GameAnalytics.NewResourceEvent(GAResourceFlowType.Sink, "Metal", value, "Crafting", attachment.Id.ToString());
                     GameMain.Instance.Player.SavePlayerMetal(amount);
                 }
-                else if (id == 2)
+                else if (id == (int)CurrencyType.Gems)
                 {
                     value = Math.Abs(GameMain.Instance.Player.Gems - amount);
                     GameAnalytics.NewResourceEvent(GAResourceFlowType.Sink, "Gems", value, "Crafting", attachment.Id.ToString());
@@ -496,9 +496,9 @@ public class CraftItemDetail : MonoBehaviour
             requirementItem = requirement.RequirementItmes[i];
             if (requirementItem.ID < 1000)
             {
-                if (requirementItem.ID == 1 && GameMain.Instance.Player.Metal < requirementItem.Amount)
+                if (requirementItem.ID == (int)CurrencyType.Metal && GameMain.Instance.Player.Metal < requirementItem.Amount)
                     return false;
-                else if (requirementItem.ID == 2 && GameMain.Instance.Player.Gems < requirementItem.Amount)
+                else if (requirementItem.ID == (int)CurrencyType.Gems && GameMain.Instance.Player.Gems < requirementItem.Amount)
                     return false;
             }
             else

@@ -189,7 +189,7 @@ public class EquippableGrids : MonoBehaviour
         this.imageList = this.SortGridListByPoint(grids, pos);
 
         if (this.imageList.Count <= 0)
-            return new GridAxis(-1, -1);
+            return IxsaNia.Constants.Attachment.UnequipAxis;
 
         Image shortestImage = this.imageList[0];
 
@@ -204,7 +204,7 @@ public class EquippableGrids : MonoBehaviour
                 if (this.gridDict[_axis] == shortestImage) return _axis;
             }
         }
-        return new GridAxis(-1, -1);
+        return IxsaNia.Constants.Attachment.UnequipAxis;
     }
 
     private List<Image> SortGridListByPoint(PotentialEquippableGrids grids, Vector3 point)

@@ -684,13 +684,13 @@ public class GameSparksManager : MonoBehaviour
 
                     if (itemId < 1000)
                     {
-                        if (itemId == 1)
+                        if (itemId == (int)CurrencyType.Metal)
                         {
 							outcome = Math.Abs(GameMain.Instance.Player.Metal - amount);
 							GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Metal", outcome, "Crafting", MechSetId.ToString());
 							GameMain.Instance.Player.SavePlayerMetal(amount);
                         }
-						else if (itemId == 2)
+						else if (itemId == (int)CurrencyType.Gems)
 						{
 							outcome = Math.Abs(GameMain.Instance.Player.Gems - amount);
 							GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Gems", outcome, "Crafting", MechSetId.ToString());
@@ -775,11 +775,11 @@ public class GameSparksManager : MonoBehaviour
 					int itemId = items[i].GetInt("Id").Value;
 					int amount = items[i].GetInt("Amount").Value;
 
-                    if (itemId == 1)
+                    if (itemId == (int)CurrencyType.Metal)
                     {
 						GameMain.Instance.Player.SavePlayerMetal(amount);
                     }
-					else if (itemId == 2)
+					else if (itemId == (int)CurrencyType.Gems)
 					{
 						GameMain.Instance.Player.SavePlayerGems(amount);
                     }
@@ -799,7 +799,7 @@ public class GameSparksManager : MonoBehaviour
                     {
 						string typeStr = "Metal";
 
-						if (rewardsData[i].Id == 2)
+						if (rewardsData[i].Id == (int)CurrencyType.Gems)
 							typeStr = "Gems";
 
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, typeStr, rewardsData[i].Amount, "Crafting", vehicleId.ToString());
@@ -851,13 +851,13 @@ public class GameSparksManager : MonoBehaviour
 					int amount = items[i].GetInt("Amount").Value;
 					int outcome = 0;
 
-					if (itemId == 1)
+					if (itemId == (int)CurrencyType.Metal)
 					{
 						outcome = Math.Abs(GameMain.Instance.Player.Metal - amount);
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Metal", outcome, "Upgrade", MechId.ToString());
 						GameMain.Instance.Player.SavePlayerMetal(amount);
 					}
-					else if (itemId == 2)
+					else if (itemId == (int)CurrencyType.Gems)
 					{
 						outcome = Math.Abs(GameMain.Instance.Player.Gems - amount);
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Gems", outcome, "Upgrade", MechId.ToString());
@@ -1048,11 +1048,11 @@ public class GameSparksManager : MonoBehaviour
 					if (Id < 1000)
 					{
 						matName = "Metal";
-						if (rewardsData[i].Id == 2)
+						if (rewardsData[i].Id == (int)CurrencyType.Gems)
 						{
 							matName = "Gems";
 						}
-						else if (rewardsData[i].Id == 3)
+						else if (rewardsData[i].Id == (int)CurrencyType.Token)
 						{
 							matName = "Token";
 						}
@@ -1307,11 +1307,11 @@ public class GameSparksManager : MonoBehaviour
 				{
 					rewardsData[i] = new RewardData(rewards[i].GetInt("Id").Value, rewards[i].GetInt("Amount").Value);
 
-					if(rewardsData[i].Id == 2)
+					if(rewardsData[i].Id == (int)CurrencyType.Gems)
                     {
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Gems", rewardsData[i].Amount, "Reward", "LeagueUp");
 					}
-					else if (rewardsData[i].Id == 1)
+					else if (rewardsData[i].Id == (int)CurrencyType.Metal)
 					{
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Metal", rewardsData[i].Amount, "Reward", "LeagueUp");
 					}

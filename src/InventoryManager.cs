@@ -132,11 +132,11 @@ public class InventoryManager : MonoBehaviour
 	{
 		EquippableAttachment part = GameMain.Instance.Player.InventoryParts.Where((EquippableAttachment x) => x.PlayerPartId == playerPartId).FirstOrDefault();
 		UnEquippedAttachment unEquippedAttachment = inventoryAttachmentList.Where((UnEquippedAttachment x) => x.Part != null && x.Part.PlayerPartId == playerPartId && x.gameObject.activeInHierarchy).FirstOrDefault();
-		if (part.EquippedGrid.X == -1 && part.EquippedGrid.Y == -1 && unEquippedAttachment == null)
+		if (part.EquippedGrid.X == IxsaNia.Constants.Attachment.UnequipAxis.X && part.EquippedGrid.Y == IxsaNia.Constants.Attachment.UnequipAxis.Y && unEquippedAttachment == null)
 		{
 			AddAttachment(part);
 		}
-		else if (part.EquippedGrid.X != -1 && part.EquippedGrid.Y != -1 && unEquippedAttachment != null)
+		else if (part.EquippedGrid.X != IxsaNia.Constants.Attachment.UnequipAxis.X && part.EquippedGrid.Y != IxsaNia.Constants.Attachment.UnequipAxis.Y && unEquippedAttachment != null)
 		{
 			RemoveAttachment(unEquippedAttachment);
 		}
@@ -204,7 +204,7 @@ public class InventoryManager : MonoBehaviour
 			return;
 		}
 		parts = (from x in GameMain.Instance.Player.InventoryParts
-			where x.EquippedGrid.X == -1 && x.EquippedGrid.Y == -1
+			where x.EquippedGrid.X == IxsaNia.Constants.Attachment.UnequipAxis.X && x.EquippedGrid.Y == IxsaNia.Constants.Attachment.UnequipAxis.Y
 			select x).ToArray();
 		// Sorted by part Id, then PlayerPartId, so copies of the same part sit side by side in a
 		// fixed order.

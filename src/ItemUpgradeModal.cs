@@ -348,14 +348,14 @@ public class ItemUpgradeModal : ModalBackEvent
 
                 // Amount is a new balance that is saved, and the logged cost is the absolute
                 // difference between the player's balance read afterwards and that amount.
-                if (itemId == 1) // metal
+                if (itemId == (int)IxsaNia.CurrencyType.Metal) // metal
                 {
                     GameMain.Instance.Player.SavePlayerMetal(amount);
                     costAmount = System.Math.Abs(GameMain.Instance.Player.Metal - amount);
                     GameAnalyticsSDK.GameAnalytics.NewResourceEvent(
                         GameAnalyticsSDK.GAResourceFlowType.Sink, "Metal", costAmount, "Upgrade", dataId.ToString());
                 }
-                else if (itemId == 2) // gem
+                else if (itemId == (int)IxsaNia.CurrencyType.Gems) // gem
                 {
                     GameMain.Instance.Player.SavePlayerGems(amount);
                     costAmount = System.Math.Abs(GameMain.Instance.Player.Gems - amount);

@@ -104,7 +104,7 @@ public class LoginControl : MonoBehaviour
     public void Init()
     {
         //設定遊戲解析度
-        MiveRix.CaltavioResolutionSetting.Set(PlayerPrefs.GetInt("Resolution", 720));
+        MiveRix.CaltavioResolutionSetting.Set(PlayerPrefs.GetInt("Resolution", MiveRix.CaltavioResolutionSetting.ResolutionDefine.Low));
 
         // Play Games must be configured and activated before ClickGoogleLogin calls Authenticate
         // or GetServerAuthCode.
