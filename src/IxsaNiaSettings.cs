@@ -21,9 +21,9 @@ public class IxsaNiaSettings
     string strSoundKey = "sound";
     string strLanguageKey = "language";
 
-    /// <available>
+    /// <summary>
     /// constructer
-    /// </available>
+    /// </summary>
     public IxsaNiaSettings()
     {
         // With no saved value, music and sound default to full volume and the language defaults to
@@ -33,9 +33,9 @@ public class IxsaNiaSettings
         Language = PlayerPrefs.GetString(strLanguageKey, Application.systemLanguage.ToString());
     }
 
-    /// <available>
+    /// <summary>
     /// 更新音樂啟閉設定 (總開關)
-    /// </available>
+    /// </summary>
     /// <param name="enable">開啟或關閉音樂</param>
     public void UpdateEnableMusic(bool enable)
     {
@@ -44,9 +44,9 @@ public class IxsaNiaSettings
         PlayerPrefs.SetFloat(strMusicKey, (enable ? 1.0f : 0.0f));
     }
 
-    /// <available>
+    /// <summary>
     /// 更新音效啟閉設定 (總開關)
-    /// </available>
+    /// </summary>
     /// <param name="enable">開啟或關閉音效</param>
     public void UpdateEnableSound(bool enable)
     {
@@ -54,9 +54,9 @@ public class IxsaNiaSettings
         PlayerPrefs.SetFloat(strSoundKey, (enable ? 1.0f : 0.0f));
     }
 
-    /// <available>
+    /// <summary>
     /// 更新語系設定
-    /// </available>
+    /// </summary>
     public void UpdateLanguage(string language)
     {
         Language = language;
