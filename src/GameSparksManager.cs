@@ -118,22 +118,21 @@ public class GameSparksManager : MonoBehaviour
 
     public void GetPlayerInfo()
 	{
-        AccountDetailsRequest req2 = new AccountDetailsRequest();
-        req2.Send(OnPlayerInfoResponse);
+        new AccountDetailsRequest().Send(OnPlayerInfoResponse);
     }
 
     void OnPlayerInfoResponse(AccountDetailsResponse response)
     {
 		if (response.HasErrors)
 		{
-			string v = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
+			string errorMsg = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
 			if(response.Errors.JSON.Contains("timeout"))
             {
-				LoginControl.Instance.ShowMessage(v, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
+				LoginControl.Instance.ShowMessage(errorMsg, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
             }
             else
             {
-				LoginControl.Instance.ShowMessage(v, null, null);
+				LoginControl.Instance.ShowMessage(errorMsg, null, null);
 				
 			}
 
@@ -151,10 +150,10 @@ public class GameSparksManager : MonoBehaviour
 		Debug.Log("CheckVersionCB");
 		if (response.HasErrors)
 		{
-			string v = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
+			string errorMsg = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
 			if (response.Errors.JSON.Contains("timeout"))
 			{
-				LoginControl.Instance.ShowMessage(v, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
+				LoginControl.Instance.ShowMessage(errorMsg, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
 			}
 			else
 			{
@@ -303,8 +302,8 @@ public class GameSparksManager : MonoBehaviour
     {
 		yield return null;
 
-		var DATA = response.ScriptData;
-		var items = DATA.GetGSDataList("inventory");
+		var scriptData = response.ScriptData;
+		var items = scriptData.GetGSDataList("inventory");
 		
 		var settings = new JsonSerializerSettings
 		{
@@ -349,7 +348,7 @@ public class GameSparksManager : MonoBehaviour
 			GameMain.Instance.Player.SetInventoryParts(equippableList.ToArray());
 		}
 
-		items = DATA.GetGSDataList("items");
+		items = scriptData.GetGSDataList("items");
 		if (items != null)
 		{
 			var itemList = new List<Item>();
@@ -388,8 +387,8 @@ public class GameSparksManager : MonoBehaviour
 	{
 		if (response.HasErrors)
 		{
-			string v = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
-			LoginControl.Instance.ShowMessage(v, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
+			string errorMsg = ServerErrorLocalization.GetLocalization(response.Errors.JSON);
+			LoginControl.Instance.ShowMessage(errorMsg, () => { SceneManager.LoadScene("Exobot_Login"); }, null);
 
 			return;
 		}
@@ -685,13 +684,13 @@ public class GameSparksManager : MonoBehaviour
 
                     if (itemId < 1000)
                     {
-                        if (itemId == 1)
+                        if (itemId == (int)CurrencyType.Metal)
                         {
 							outcome = Math.Abs(GameMain.Instance.Player.Metal - amount);
 							GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Metal", outcome, "Crafting", MechSetId.ToString());
 							GameMain.Instance.Player.SavePlayerMetal(amount);
                         }
-						else if (itemId == 2)
+						else if (itemId == (int)CurrencyType.Gems)
 						{
 							outcome = Math.Abs(GameMain.Instance.Player.Gems - amount);
 							GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Gems", outcome, "Crafting", MechSetId.ToString());
@@ -776,11 +775,11 @@ public class GameSparksManager : MonoBehaviour
 					int itemId = items[i].GetInt("Id").Value;
 					int amount = items[i].GetInt("Amount").Value;
 
-                    if (itemId == 1)
+                    if (itemId == (int)CurrencyType.Metal)
                     {
 						GameMain.Instance.Player.SavePlayerMetal(amount);
                     }
-					else if (itemId == 2)
+					else if (itemId == (int)CurrencyType.Gems)
 					{
 						GameMain.Instance.Player.SavePlayerGems(amount);
                     }
@@ -800,7 +799,7 @@ public class GameSparksManager : MonoBehaviour
                     {
 						string typeStr = "Metal";
 
-						if (rewardsData[i].Id == 2)
+						if (rewardsData[i].Id == (int)CurrencyType.Gems)
 							typeStr = "Gems";
 
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, typeStr, rewardsData[i].Amount, "Crafting", vehicleId.ToString());
@@ -852,13 +851,13 @@ public class GameSparksManager : MonoBehaviour
 					int amount = items[i].GetInt("Amount").Value;
 					int outcome = 0;
 
-					if (itemId == 1)
+					if (itemId == (int)CurrencyType.Metal)
 					{
 						outcome = Math.Abs(GameMain.Instance.Player.Metal - amount);
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Metal", outcome, "Upgrade", MechId.ToString());
 						GameMain.Instance.Player.SavePlayerMetal(amount);
 					}
-					else if (itemId == 2)
+					else if (itemId == (int)CurrencyType.Gems)
 					{
 						outcome = Math.Abs(GameMain.Instance.Player.Gems - amount);
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Gems", outcome, "Upgrade", MechId.ToString());
@@ -1049,11 +1048,11 @@ public class GameSparksManager : MonoBehaviour
 					if (Id < 1000)
 					{
 						matName = "Metal";
-						if (rewardsData[i].Id == 2)
+						if (rewardsData[i].Id == (int)CurrencyType.Gems)
 						{
 							matName = "Gems";
 						}
-						else if (rewardsData[i].Id == 3)
+						else if (rewardsData[i].Id == (int)CurrencyType.Token)
 						{
 							matName = "Token";
 						}
@@ -1308,11 +1307,11 @@ public class GameSparksManager : MonoBehaviour
 				{
 					rewardsData[i] = new RewardData(rewards[i].GetInt("Id").Value, rewards[i].GetInt("Amount").Value);
 
-					if(rewardsData[i].Id == 2)
+					if(rewardsData[i].Id == (int)CurrencyType.Gems)
                     {
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Gems", rewardsData[i].Amount, "Reward", "LeagueUp");
 					}
-					else if (rewardsData[i].Id == 1)
+					else if (rewardsData[i].Id == (int)CurrencyType.Metal)
 					{
 						GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Metal", rewardsData[i].Amount, "Reward", "LeagueUp");
 					}
@@ -1532,11 +1531,11 @@ public class GameSparksManager : MonoBehaviour
 				}
 			}
 
-			int? league = response.ScriptData.GetInt("district");
+			int? district = response.ScriptData.GetInt("district");
 			int? myRank = response.ScriptData.GetInt("myRank");
 
 			if (callback != null)
-				callback(dataList.ToArray(), league, myRank);
+				callback(dataList.ToArray(), district, myRank);
 
 			ConnectLoadingScreen.Instance.LoadingCompleted();
 		});
