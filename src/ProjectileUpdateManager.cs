@@ -14,13 +14,13 @@ public class ProjectileUpdateManager : MonoBehaviour
     private int updateLength = 512;
     private int currentIndex = 0;
     private int failedCount = 0;
-    private int failedCountIndex = 0;
+    private int maxFailedCount = 0;
 
     void Awake()
     {
         Instance = this;
         managedUpdates = new IManagedUpdate[updateLength];
-        failedCountIndex = updateLength - 1;
+        maxFailedCount = updateLength - 1;
     }
 
     void OnDestroy()
@@ -54,7 +54,7 @@ public class ProjectileUpdateManager : MonoBehaviour
         else
         {
             failedCount++;
-            if (failedCount >= failedCountIndex)
+            if (failedCount >= maxFailedCount)
             {
                 Debug.LogError("Out of managed update pool, increase updateLength to solve this.");
                 return;

@@ -6,7 +6,7 @@ public class RadarJammingSkillFilteredInfo : SkillFilteredInfoBase
 {
 	public SkillStat[] GetSkillStats(SkillDataSettings settings)
 	{
-		var imageProperties = new List<SkillStat>();
+		var stats = new List<SkillStat>();
 		// A direct cast, so passing settings of another skill type throws InvalidCastException.
 		RadarJammingSkillData targetSettings = (RadarJammingSkillData)settings;
 
@@ -17,8 +17,8 @@ public class RadarJammingSkillFilteredInfo : SkillFilteredInfoBase
 		// The icon is looked up by the lowercased name "duration".
 		durationStat.Icon = UIController.Instance.GetAttachmentPropertyIcon(durationStat.Name.ToLower());
 		durationStat.AddPositiveSymbol = false;
-		imageProperties.Add(durationStat);
+		stats.Add(durationStat);
 
-		return imageProperties.ToArray();
+		return stats.ToArray();
 	}
 }

@@ -21,7 +21,7 @@ public class RemainTokenReward : MonoBehaviour
 
     private bool isCountdown;
 
-    private string strUpgradeRemainTime;
+    private string strRefillRemainTime;
 
     public void SetRemainToken(int remainTokenAmount)
     {
@@ -64,37 +64,37 @@ public class RemainTokenReward : MonoBehaviour
     /// </summary>
     private string GetTimeString(long remainTime)
     {
-        strUpgradeRemainTime = string.Empty;
+        strRefillRemainTime = string.Empty;
         TimeSpan remainTS = TimeSpan.FromSeconds(remainTime);
 
         int showTimeCount = 0;
         int value = remainTS.Days;
         if (value > 0 && showTimeCount < 2)
         {
-            strUpgradeRemainTime += string.Format("{0}D ", value.ToString());
+            strRefillRemainTime += string.Format("{0}D ", value.ToString());
             showTimeCount++;
         }
 
         value = remainTS.Hours;
         if (value > 0 && showTimeCount < 2)
         {
-            strUpgradeRemainTime += string.Format("{0}H ", value.ToString());
+            strRefillRemainTime += string.Format("{0}H ", value.ToString());
             showTimeCount++;
         }
 
         value = remainTS.Minutes;
         if (value > 0 && showTimeCount < 2)
         {
-            strUpgradeRemainTime += string.Format("{0}M ", value.ToString());
+            strRefillRemainTime += string.Format("{0}M ", value.ToString());
             showTimeCount++;
         }
 
         value = remainTS.Seconds;
         if (value > 0 && showTimeCount < 2)
         {
-            strUpgradeRemainTime += string.Format("{0}S", value.ToString());
+            strRefillRemainTime += string.Format("{0}S", value.ToString());
             showTimeCount++;
         }
-        return strUpgradeRemainTime;
+        return strRefillRemainTime;
     }
 }

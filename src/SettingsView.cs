@@ -257,15 +257,15 @@ public class SettingsView : ModalBackEvent {
     /// re-linked to itself.
     /// </summary>
     private void CheckThirdPartyConnectedState() {
-        string sectionString = PlayerPrefs.GetString("LoginType", string.Empty);
+        string loginType = PlayerPrefs.GetString("LoginType", string.Empty);
 
-        if (sectionString == "FB") {
+        if (loginType == "FB") {
             fbBtnText.text = "Connected";
             fbBtn.enabled = false;
-        } else if (sectionString == "Google") {
+        } else if (loginType == "Google") {
             googleBtnText.text = "Connected";
             googleBtn.enabled = false;
-        } else if (sectionString == "GameCenter") {
+        } else if (loginType == "GameCenter") {
             gcBtnText.text = "Connected";
             gamecenterBtn.enabled = false;
         }

@@ -6,17 +6,17 @@ public class ShieldSkillFilteredInfo : SkillFilteredInfoBase
 {
 	public SkillStat[] GetSkillStats(SkillDataSettings settings)
 	{
-		var imageProperties = new List<SkillStat>();
+		var stats = new List<SkillStat>();
 		ShieldSkillData targetSettings = (ShieldSkillData)settings;
 
 		// These two rows set no Icon, unlike the duration rows of other skills.
-		imageProperties.Add(new SkillStat()
+		stats.Add(new SkillStat()
 		{
 			Name = "SHIELD ARMOR",
 			Value = targetSettings.MaxHitPoint,
 			AddPositiveSymbol = false
 		});
-		imageProperties.Add(new SkillStat()
+		stats.Add(new SkillStat()
 		{
 			Name = "SPEED MULTIPLY",
 			Value = (targetSettings.SpeedMultiply - 1) * 100,
@@ -24,6 +24,6 @@ public class ShieldSkillFilteredInfo : SkillFilteredInfoBase
 			AddPositiveSymbol = true
 		});
 
-		return imageProperties.ToArray();
+		return stats.ToArray();
 	}
 }

@@ -203,14 +203,14 @@ public class ShopView : ModalBackEvent {
     /// Strips the product ID prefix and lowercases it to get the atlas sprite name; a missing
     /// sprite returns null and the card hides its icon.
     /// </summary>
-    private Sprite GetProductIcon(string title) {
-        if (title.Contains("com.zombotstudio.ixsania.")) {
-            title = title.Replace("com.zombotstudio.ixsania.", string.Empty);
+    private Sprite GetProductIcon(string productId) {
+        if (productId.Contains("com.zombotstudio.ixsania.")) {
+            productId = productId.Replace("com.zombotstudio.ixsania.", string.Empty);
         }
 
-        sprite = productAtlas.GetSprite(title.ToLower());
+        sprite = productAtlas.GetSprite(productId.ToLower());
         if (sprite == null) {
-            Debug.LogWarning("Invalid Product Name: " + title.ToLower());
+            Debug.LogWarning("Invalid Product Name: " + productId.ToLower());
         }
 
         return sprite;

@@ -6,10 +6,10 @@ public class SpeedUpSkillFilteredInfo : SkillFilteredInfoBase
 {
 	public SkillStat[] GetSkillStats(SkillDataSettings settings)
 	{
-		var imageProperties = new List<SkillStat>();
+		var stats = new List<SkillStat>();
 		SpeedUpSkillData targetSettings = (SpeedUpSkillData)settings;
 
-		imageProperties.Add(new SkillStat()
+		stats.Add(new SkillStat()
 		{
 			Name = "SPEED MULTIPLY",
 			Value = (targetSettings.SpeedUpValue - 1) * 100,
@@ -23,8 +23,8 @@ public class SpeedUpSkillFilteredInfo : SkillFilteredInfoBase
 		durationStat.Unit = "s";
 		durationStat.Icon = UIController.Instance.GetAttachmentPropertyIcon(durationStat.Name.ToLower());
 		durationStat.AddPositiveSymbol = false;
-		imageProperties.Add(durationStat);
+		stats.Add(durationStat);
 
-		return imageProperties.ToArray();
+		return stats.ToArray();
 	}
 }

@@ -535,31 +535,31 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void SetupMechAttachment(PlayerMech mech, IxsaNia.MechArmsSetup armsSetup)
     {
-        foreach (KeyValuePair<EquipSide, List<EquippableAttachment>> frontMech in mech.EquippedAttachments)
+        foreach (KeyValuePair<EquipSide, List<EquippableAttachment>> equipped in mech.EquippedAttachments)
         {
-            for (int j = 0, itemCount = frontMech.Value.Count; j < itemCount; j++)
+            for (int j = 0, itemCount = equipped.Value.Count; j < itemCount; j++)
             {
-                GameObject atObj = Instantiate(DraraVan.AttachmentPool.Instance.Pool[frontMech.Value[j].Model]);
+                GameObject atObj = Instantiate(DraraVan.AttachmentPool.Instance.Pool[equipped.Value[j].Model]);
                 atObj.SetActive(true);
                 atObj.GetComponent<DraraVan.AttachmentHitpointHUD>().RemoveHUD();
-                switch (frontMech.Key)
+                switch (equipped.Key)
                 {
                     // A combined Front|Back key is skipped, so its instantiated object is left
                     // active but unattached.
                     case EquipSide.Front | EquipSide.Back:
                         break;
                     case EquipSide.Front:
-                        armsSetup.AttachToFront(atObj.transform, frontMech.Value[j].EquippedGrid);
+                        armsSetup.AttachToFront(atObj.transform, equipped.Value[j].EquippedGrid);
                         break;
                     case EquipSide.Back:
-                        armsSetup.AttachToBack(atObj.transform, frontMech.Value[j].EquippedGrid);
+                        armsSetup.AttachToBack(atObj.transform, equipped.Value[j].EquippedGrid);
                         break;
                     case EquipSide.Left:
                         // Only the left side also needs the left grid's first-dimension length.
-                        armsSetup.AttachToLeft(atObj.transform, frontMech.Value[j].EquippedGrid, mech.Vehicle.EquippableGrids[EquipSide.Left].GetLength(0));
+                        armsSetup.AttachToLeft(atObj.transform, equipped.Value[j].EquippedGrid, mech.Vehicle.EquippableGrids[EquipSide.Left].GetLength(0));
                         break;
                     case EquipSide.Right:
-                        armsSetup.AttachToRight(atObj.transform, frontMech.Value[j].EquippedGrid);
+                        armsSetup.AttachToRight(atObj.transform, equipped.Value[j].EquippedGrid);
                         break;
                     default:
                         break;

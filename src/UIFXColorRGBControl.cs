@@ -71,7 +71,7 @@ public class UIFXColorRGBControl : MonoBehaviour
 		}
 	}
 
-	void CheckMaterial()
+	void CacheImage()
 	{
 		if (image == null)
 			image = GetComponent<Image>();
@@ -158,7 +158,7 @@ public class UIFXColorRGBControl : MonoBehaviour
 
 	void RevertOrigin()
 	{
-		CheckMaterial();
+		CacheImage();
 
 		color.r = origin_0_1.x;
 		color.g = origin_0_1.y;

@@ -73,10 +73,10 @@ public class UnEquippedAttachment : DraggableAttachment
 			background.color = IxsaNia.Constants.RarityColor.EnhancerRarityColor[(int)(Part.Level - 1)];
 		}
 		nameText.text = Part.Name;
-		bool flag = Part is WeaponAttachment;
-		levelObj.SetActive(flag);
-		modObj.SetActive(!flag);
-		if (flag)
+		bool isWeapon = Part is WeaponAttachment;
+		levelObj.SetActive(isWeapon);
+		modObj.SetActive(!isWeapon);
+		if (isWeapon)
 		{
 			levelText.text = Part.Level.ToString();
 			CheckUpgradeState();
