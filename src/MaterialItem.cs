@@ -35,14 +35,12 @@ public class MaterialItem : MonoBehaviour
         {
             if (id < 1000)
             {
-                CurrencyType currencyType = (CurrencyType)id;
-                this.nameText.text = currencyType.ToString();
+                this.nameText.text = ((CurrencyType)id).ToString();
             }
             else
             {
                 // The item asset is loaded only when a name label exists.
-                ItemDataAssetCreateRequest itemDataAssetCreateRequest = new ItemDataAssetCreateRequest(id, false);
-                this.item = itemDataAssetCreateRequest.CreatedAsset;
+                this.item = new ItemDataAssetCreateRequest(id, false).CreatedAsset;
                 this.nameText.text = this.item.Name;
             }
         }

@@ -40,10 +40,7 @@ public class PlayerLeagueUpModalView : ModalBackEvent
         LeagueData data = leagueStructData.StructData[newLeague];
         leagueName.text = data.LeagueName;
 
-        var lpmin = data.LowerRank;            
-        var lpmax = data.UpperRank;
-
-        leagueRange.text = string.Format(leagueFormat, lpmin.ToString(), lpmax.ToString());
+        leagueRange.text = string.Format(leagueFormat, data.LowerRank.ToString(), data.UpperRank.ToString());
 
         rewardAmount.text = strAmountDefault;
 

@@ -326,8 +326,7 @@ public class PlayerProfileView : ScreenBase, IPointerDownHandler, IDragHandler, 
             vehicle.transform.localRotation = Quaternion.identity;
             vehicle.transform.localPosition = new Vector3(vehicle_x_distance * i, 0f);
 
-            IxsaNia.MechArmsSetup _mechArmsSetup = vehicle.GetComponent<IxsaNia.MechArmsSetup>();
-            UIController.Instance.SetupMechAttachment(mechs[i], _mechArmsSetup);
+            UIController.Instance.SetupMechAttachment(mechs[i], vehicle.GetComponent<IxsaNia.MechArmsSetup>());
 
             // The pan limits are the first and last vehicles' world x, truncated to int. With a
             // single mech cameraMaximalX is not set here, but dragging is off then.

@@ -68,7 +68,7 @@ public class Tutorial
         }
         for(int i = 0; i < tutorialDatas.Length; i++)
         {
-            if(tutorialDatas[i].TutorialChapter == chapter.ToString())
+            if(tutorialDatas[i].TutorialChapter == chapter)
             {
                 return tutorialDatas[i];
             }

@@ -70,7 +70,7 @@ public class UnEquippedAttachment : DraggableAttachment
 		{
 			// Non-weapon rarity colour is indexed by Level - 1, so levels must start at 1 and stay
 			// within the colour table.
-			background.color = IxsaNia.Constants.RarityColor.EnhancerRarityColor[(int)(Part.Level - 1)];
+			background.color = IxsaNia.Constants.RarityColor.EnhancerRarityColor[Part.Level - 1];
 		}
 		nameText.text = Part.Name;
 		bool isWeapon = Part is WeaponAttachment;

@@ -115,8 +115,7 @@ public class UpgradeVehicleView : MonoBehaviour
         {
             GameObject subObj = GameObject.Instantiate(upgradePrefab, upgradeRoot);
             subObj.transform.localScale = Vector3.one;
-            var subScript = subObj.GetComponent<UpgradePropertyInfo>();
-            upgradeInfoList.Add(subScript);            
+            upgradeInfoList.Add(subObj.GetComponent<UpgradePropertyInfo>());            
         }
 
         upgradeInfoList[index].Init(title, addition, result);

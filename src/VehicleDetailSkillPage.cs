@@ -119,7 +119,6 @@ public class VehicleDetailSkillPage : MonoBehaviour
         skillInfoObj.transform.localScale = Vector3.one;
         // New rows take the description's sibling index, which moves them before the description.
         skillInfoObj.transform.SetSiblingIndex(descTransform.GetSiblingIndex());
-        var subScript = skillInfoObj.GetComponent<SkillInfo>();
-        skillInfoList.Add(subScript);            
+        skillInfoList.Add(skillInfoObj.GetComponent<SkillInfo>());            
     }
 }
