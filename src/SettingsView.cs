@@ -133,14 +133,14 @@ public class SettingsView : ModalBackEvent {
         enableSound = GameMain.Instance.IxsaNiaSettings.SoundVolume > 0;
         // Graphics is two-state: any stored resolution above 720 shows as the high setting, and a
         // missing key reads as 720, i.e. low.
-        graphic = PlayerPrefs.GetInt("Resolution", 720);
+        graphic = PlayerPrefs.GetInt("Resolution", MiveRix.CaltavioResolutionSetting.ResolutionDefine.Low);
         // Camera centering and power saving default to on when nothing is stored.
         enableCameraCentering = PlayerPrefs.GetInt("AutoCameraCentering", 1) > 0;
         enablePowerSaving = PlayerPrefs.GetInt("PowerSaving", 1) > 0;
 
         CheckSliderState(musicSlider, musicSliderBg, musicEnableTexts, enableMusic, true);
         CheckSliderState(soundSlider, soundSliderBg, soundEnableTexts, enableSound, true);
-        CheckSliderState(graphicSlider, null, graphicSelectTexts, (graphic > 720), true);
+        CheckSliderState(graphicSlider, null, graphicSelectTexts, (graphic > MiveRix.CaltavioResolutionSetting.ResolutionDefine.Low), true);
         CheckSliderState(camCenteringSlider, camCenteringSliderBg, camCentetingTexts, enableCameraCentering, true);
         CheckSliderState(powerSavingSlider, powerSavingSliderBg, powerSavingTexts, enablePowerSaving, true);
         uGUIPanelManager.uGUIManager.instance.SetPanelStateInst(gameObject.name, uGUIPanelManager.PanelState.Show);
@@ -169,14 +169,14 @@ public class SettingsView : ModalBackEvent {
     /// setter actually saved.
     /// </summary>
     private void ClickGraphic() {
-        if (graphic > 720) {
-            MiveRix.CaltavioResolutionSetting.Set(720);
+        if (graphic > MiveRix.CaltavioResolutionSetting.ResolutionDefine.Low) {
+            MiveRix.CaltavioResolutionSetting.Set(MiveRix.CaltavioResolutionSetting.ResolutionDefine.Low);
         } else {
-            MiveRix.CaltavioResolutionSetting.Set(1080);
+            MiveRix.CaltavioResolutionSetting.Set(MiveRix.CaltavioResolutionSetting.ResolutionDefine.High);
         }
 
-        graphic = PlayerPrefs.GetInt("Resolution", 720);
-        CheckSliderState(graphicSlider, null, graphicSelectTexts, (graphic > 720));
+        graphic = PlayerPrefs.GetInt("Resolution", MiveRix.CaltavioResolutionSetting.ResolutionDefine.Low);
+        CheckSliderState(graphicSlider, null, graphicSelectTexts, (graphic > MiveRix.CaltavioResolutionSetting.ResolutionDefine.Low));
     }
 
     private void ClickCameraCentering() {
