@@ -169,10 +169,10 @@ public class PlayerLevelUpModalView : ModalBackEvent {
         for (int i = 0; i < rewards.Length; i++) {
             // Only reward ids 1 (metal) and 3 (token) are shown; any other id is ignored. Token
             // amounts are also added to LastReceivedToken for the lobby's token animation.
-            if (rewards[i].Id == 1) {
+            if (rewards[i].Id == (int)IxsaNia.CurrencyType.Metal) {
                 GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Metal", rewards[i].Amount, "Reward", "LevelUp");
                 metalAmountText.text = rewards[i].Amount.ToString();
-            } else if (rewards[i].Id == 3) {
+            } else if (rewards[i].Id == (int)IxsaNia.CurrencyType.Token) {
                 GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Token", rewards[i].Amount, "Reward", "LevelUp");
                 GameMain.Instance.LastReceivedToken += rewards[i].Amount;
                 tokenAmountText.text = rewards[i].Amount.ToString();

@@ -131,11 +131,11 @@ public class SellPartsView : MonoBehaviour
             // ignored. Ids of 1000 and above are items.
             if (_id < 1000)
             {
-                if (_id == 1)
+                if (_id == (int)IxsaNia.CurrencyType.Metal)
                 {
                     GameMain.Instance.Player.SavePlayerMetal(_amount);
                 }
-                else if (_id == 2)
+                else if (_id == (int)IxsaNia.CurrencyType.Gems)
                 {
                     GameMain.Instance.Player.SavePlayerGems(_amount);
                 }

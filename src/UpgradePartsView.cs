@@ -296,7 +296,7 @@ public class UpgradePartsView : MonoBehaviour
                 int amount = listItem[i].GetInt("Amount").Value;
                 int value = 0;
                 // Id 1 is saved as metal and 2 as gems; every other id is stored as an item.
-                if (id == 1)
+                if (id == (int)CurrencyType.Metal)
                 {
                     GameMain.Instance.Player.SavePlayerMetal(amount);
                     // Analytics value is the absolute difference between the balance read after
@@ -309,7 +309,7 @@ public class UpgradePartsView : MonoBehaviour
                         "Upgrade",
                         dataId.ToString());
                 }
-                else if (id == 2)
+                else if (id == (int)CurrencyType.Gems)
                 {
                     GameMain.Instance.Player.SavePlayerGems(amount);
                     value = System.Math.Abs(GameMain.Instance.Player.Gems - amount);
