@@ -730,7 +730,7 @@ public class LobbyManager : ScreenBase, IPointerDownHandler, IDragHandler, IEndD
     private void CheckCameraMinMaxPos(int count)
     {
         // Camera bounds are the midpoints between the first two and the last two objects. For
-        // example, with children at 0, -20, -40 and -60, min is -70 → -50 and max is -10. With two
+        // example, with children at 0, -20, -40 and -60, min is -50 and max is -10. With two
         // objects the camera is fixed at their midpoint.
         if (count < 2)
         {
