@@ -35,15 +35,22 @@ public class AnimatorStateHandler : MonoBehaviour
     /// <param name="state">체크 현재 상태 혼은 이전 상태 구분</param>
     public bool IsStateByName(int layer, string stateName, RunningState state)
     {
+        return IsStateByName(layer, FullPathHash(layer, stateName), state);
+    }
+
+    /// <summary>
+    /// State hashes use the full path, as in "Base Layer.Idle", so they match fullPathHash. The
+    /// cache is keyed by that full path, so each layer gets its own entry.
+    /// </summary>
+    private int FullPathHash(int layer, string stateName)
+    {
         string fullPath = selfAnimator.GetLayerName(layer) + "." + stateName;
         if (!HashIDs.ContainsKey(fullPath))
         {
-            // State hashes use the full path, as in "Base Layer.Idle", so they match fullPathHash.
-            // The cache is keyed by that full path, so each layer gets its own entry.
             HashIDs.Add(fullPath, Animator.StringToHash(fullPath));
         }
 
-        return IsStateByName(layer, HashIDs[fullPath], state);
+        return HashIDs[fullPath];
     }
 
     /// <summary>
@@ -112,17 +119,13 @@ public class AnimatorStateHandler : MonoBehaviour
     public bool IsStateByName(int layer, string stateName)
     {
         // Same result as the RunningState.Both overload.
-        string fullPath = selfAnimator.GetLayerName(layer) + "." + stateName;
-        if (!HashIDs.ContainsKey(fullPath))
-        {
-            HashIDs.Add(fullPath, Animator.StringToHash(fullPath));
-        }
+        int fullPathHash = FullPathHash(layer, stateName);
 
-        if (selfAnimator.GetCurrentAnimatorStateInfo(layer).fullPathHash == HashIDs[fullPath])
+        if (selfAnimator.GetCurrentAnimatorStateInfo(layer).fullPathHash == fullPathHash)
         {
             return true;
         }
-        else if (selfAnimator.GetNextAnimatorStateInfo(layer).fullPathHash == HashIDs[fullPath])
+        else if (selfAnimator.GetNextAnimatorStateInfo(layer).fullPathHash == fullPathHash)
         {
             return true;
         }
@@ -236,14 +239,8 @@ public class AnimatorStateHandler : MonoBehaviour
     /// <param name="normalizedTime">정규화 된 시작 시간</param>
     public void Play(string stateName, int layer = 0, float normalizedTime = 0f)
     {
-        string fullPath = selfAnimator.GetLayerName(layer) + "." + stateName;
-        if (!HashIDs.ContainsKey(fullPath))
-        {
-            // Cached under the layer-prefixed name, so the name resolves to the same hash
-            // Play(int) expects.
-            HashIDs.Add(fullPath, Animator.StringToHash(fullPath));
-        }
-        Play(HashIDs[fullPath], layer, normalizedTime);
+        // The layer-prefixed hash is the one Play(int) expects.
+        Play(FullPathHash(layer, stateName), layer, normalizedTime);
     }
 
     /// <summary>
@@ -297,13 +294,7 @@ public class AnimatorStateHandler : MonoBehaviour
     /// </summary>
     public void CrossFade(string stateName, float transitionDuration, int layer = 0, float normalizedTime = 0)
     {
-        string fullPath = selfAnimator.GetLayerName(layer) + "." + stateName;
-        if (!HashIDs.ContainsKey(fullPath))
-        {
-            HashIDs.Add(fullPath, Animator.StringToHash(fullPath));
-        }
-
-        selfAnimator.CrossFade(HashIDs[fullPath], transitionDuration, layer, normalizedTime);
+        selfAnimator.CrossFade(FullPathHash(layer, stateName), transitionDuration, layer, normalizedTime);
     }
 
     /// <summary>
