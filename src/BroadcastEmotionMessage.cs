@@ -14,6 +14,14 @@ public class BroadcastEmotionMessage : BroadcastMessageBase
     {
         base.Awake();
 
+        FindEmoteControl();
+    }
+
+    /// <summary>
+    /// Looks the control up while it is unset; any message's OnDestroy clears it.
+    /// </summary>
+    private static void FindEmoteControl()
+    {
         if (emoteControl == null)
         {
             GameObject controlObj = GameObject.FindWithTag("EmoteControl");
@@ -31,15 +39,7 @@ public class BroadcastEmotionMessage : BroadcastMessageBase
 
     public override void Say(string message, bool isAlly)
     {
-        if (emoteControl == null)
-        {
-            GameObject controlObj = GameObject.FindWithTag("EmoteControl");
-            if (controlObj != null)
-            {
-                emoteControl = controlObj.GetComponent<EmotePanelControl>();
-            }
-        }
-
+        FindEmoteControl();
         if (emoteControl == null)
         {
             return;
