@@ -7,7 +7,7 @@ public class AttachmentFactory
 {
     static private JsonSerializerSettings jsonSettings = new JsonSerializerSettings
     {
-        TypeNameHandling = TypeNameHandling.All,
+        TypeNameHandling = TypeNameHandling.None,
     };
 
     public static Mech.Data.EquippableAttachment CreateAttachment(PlayerAttachment data)
