@@ -365,8 +365,8 @@ public class GameSparksManager : MonoBehaviour
 						Item item = new Util.ItemDataAssetCreateRequest(data.DataId).CreatedAsset;
 						JsonConvert.PopulateObject(data.JsonData, item, settings);
 						itemList.Add(item);
-						index++;
 					}
+					index++;
 				}
 				index++;
 				yield return null;

@@ -1,5 +1,6 @@
 using System.Linq;
 using GameSparks.Core;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Util;
@@ -29,6 +30,12 @@ public class StartTests
     public void GuestSignInLoadsThePlayerAndOpensTheLobby()
     {
         Game.Start();
+        // Entries below 40000 ahead of the materials are passed over, and each material is loaded once.
+        var inventory = JObject.Parse(System.IO.File.ReadAllText(Game.AccountPath))["GetPlayerInv"];
+        var items = (JArray)inventory["scriptData"]["items"];
+        items.Insert(0, JObject.Parse("{\"DataId\": 1, \"JsonData\": \"{\\\"Amount\\\":5}\"}"));
+        items.Insert(0, items[0].DeepClone());
+        GameSparksServer.Handle("GetPlayerInv", request => GameSparksServer.Parse(inventory.ToString()));
         Host.RunUntil(() => Game.LoginButtonShown(), 600);
         Game.SignInAsGuest();
         Assert.True(Host.RunUntil(Game.LobbyShown, 3000));
@@ -39,6 +46,7 @@ public class StartTests
         Assert.Equal(350, player.Gems);
         Assert.Equal(new[] { 1001, 1002, 1003 }, player.Mechs.Keys.OrderBy(k => k));
         Assert.Equal(3, player.Mechs[1001].EquippedAttachments[Mech.Data.EquipSide.Front].Count);
+        Assert.Equal(new[] { 40001, 40002, 40003, 40004 }, player.Items.Select(i => i.ID));
         Assert.Equal("Device", PlayerPrefs.GetString("LoginType"));
         Assert.Contains("Battle row: Rhino (level 2", Game.LobbyLines()[2]);
         Assert.Empty(Host.Errors);
