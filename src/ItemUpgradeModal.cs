@@ -347,25 +347,25 @@ public class ItemUpgradeModal : ModalBackEvent
                 int costAmount = 0;
 
                 // Amount is a new balance that is saved, and the logged cost is the absolute
-                // difference between the player's balance read afterwards and that amount.
+                // difference between the player's balance read before that and that amount.
                 if (itemId == (int)IxsaNia.CurrencyType.Metal) // metal
                 {
-                    GameMain.Instance.Player.SavePlayerMetal(amount);
                     costAmount = System.Math.Abs(GameMain.Instance.Player.Metal - amount);
+                    GameMain.Instance.Player.SavePlayerMetal(amount);
                     GameAnalyticsSDK.GameAnalytics.NewResourceEvent(
                         GameAnalyticsSDK.GAResourceFlowType.Sink, "Metal", costAmount, "Upgrade", dataId.ToString());
                 }
                 else if (itemId == (int)IxsaNia.CurrencyType.Gems) // gem
                 {
-                    GameMain.Instance.Player.SavePlayerGems(amount);
                     costAmount = System.Math.Abs(GameMain.Instance.Player.Gems - amount);
+                    GameMain.Instance.Player.SavePlayerGems(amount);
                     GameAnalyticsSDK.GameAnalytics.NewResourceEvent(
                         GameAnalyticsSDK.GAResourceFlowType.Sink, "Gems", costAmount, "Upgrade", dataId.ToString());
                 }
                 else
                 {
-                    GameMain.Instance.Player.UpdatePlayeItems(itemId, amount);
                     costAmount = System.Math.Abs(GameMain.Instance.Player.GetItemAmount(itemId) - amount);
+                    GameMain.Instance.Player.UpdatePlayeItems(itemId, amount);
                     GameAnalyticsSDK.GameAnalytics.NewResourceEvent(
                         GameAnalyticsSDK.GAResourceFlowType.Sink, "Material", costAmount, "Upgrade", dataId.ToString());
                 }

@@ -298,10 +298,10 @@ public class UpgradePartsView : MonoBehaviour
                 // Id 1 is saved as metal and 2 as gems; every other id is stored as an item.
                 if (id == (int)CurrencyType.Metal)
                 {
-                    GameMain.Instance.Player.SavePlayerMetal(amount);
-                    // Analytics value is the absolute difference between the balance read after
+                    // Analytics value is the absolute difference between the balance read before
                     // saving and the reported amount.
                     value = System.Math.Abs(GameMain.Instance.Player.Metal - amount);
+                    GameMain.Instance.Player.SavePlayerMetal(amount);
                     GameAnalyticsSDK.GameAnalytics.NewResourceEvent(
                         GameAnalyticsSDK.GAResourceFlowType.Sink,
                         "Metal",
@@ -311,8 +311,8 @@ public class UpgradePartsView : MonoBehaviour
                 }
                 else if (id == (int)CurrencyType.Gems)
                 {
-                    GameMain.Instance.Player.SavePlayerGems(amount);
                     value = System.Math.Abs(GameMain.Instance.Player.Gems - amount);
+                    GameMain.Instance.Player.SavePlayerGems(amount);
                     GameAnalyticsSDK.GameAnalytics.NewResourceEvent(
                         GameAnalyticsSDK.GAResourceFlowType.Sink,
                         "Gems",
@@ -322,8 +322,8 @@ public class UpgradePartsView : MonoBehaviour
                 }
                 else
                 {
-                    GameMain.Instance.Player.UpdatePlayeItems(id, amount);
                     value = System.Math.Abs(GameMain.Instance.Player.GetItemAmount(id) - amount);
+                    GameMain.Instance.Player.UpdatePlayeItems(id, amount);
                     GameAnalyticsSDK.GameAnalytics.NewResourceEvent(
                         GameAnalyticsSDK.GAResourceFlowType.Sink,
                         "Material",
