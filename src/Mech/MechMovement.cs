@@ -226,9 +226,9 @@ public class MechMovement : MonoBehaviour
     private void OnTriggerStay(Collider other)
     {
 		int otherObjLayerMask = 1 << other.gameObject.layer;
-		// Any trigger contact sets the grounded flag. A non-ground collider staying in contact
-		// clears it even while ground is touching.
-		this.IsGrounded = ((otherObjLayerMask & GroundLayer) == otherObjLayerMask);
+		// A ground collider staying in contact sets the grounded flag; a non-ground one leaves it,
+		// and leaving the ground clears it.
+		this.IsGrounded |= ((otherObjLayerMask & GroundLayer) == otherObjLayerMask);
 	}
 
 	private void OnTriggerExit(Collider other)
