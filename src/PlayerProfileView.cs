@@ -328,15 +328,16 @@ public class PlayerProfileView : ScreenBase, IPointerDownHandler, IDragHandler, 
 
             UIController.Instance.SetupMechAttachment(mechs[i], vehicle.GetComponent<IxsaNia.MechArmsSetup>());
 
-            // The pan limits are the first and last vehicles' world x, truncated to int. With a
-            // single mech cameraMaximalX is not set here, but dragging is off then.
+            // The pan limits are the last and first vehicles' world x, truncated to int, as the row
+            // runs to negative x. With a single mech cameraMinimalX is not set here, but dragging is
+            // off then.
             if (i == 0)
             {
-                cameraMinimalX = (int)vehicle.transform.position.x;
+                cameraMaximalX = (int)vehicle.transform.position.x;
             }
             else if (i == mechLength - 1)
             {
-                cameraMaximalX = (int)vehicle.transform.position.x;
+                cameraMinimalX = (int)vehicle.transform.position.x;
             }
             // Create Vehicle Name
             // Mech vehicle data
