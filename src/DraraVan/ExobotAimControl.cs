@@ -90,10 +90,10 @@ namespace DraraVan
                     }
 
                     this.cameraCtrl.RotationTilt = Quaternion.Slerp(this.cameraCtrl.RotationTilt, Quaternion.identity, Time.deltaTime * 1.5f);
-                    this.timePassthroughForNoTarget = 0f;
                 }
                 return;
             }
+            this.timePassthroughForNoTarget = 0f;
 
             if (this.previousTarget != this.Target)
             {
