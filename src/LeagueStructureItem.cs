@@ -44,10 +44,12 @@ public class LeagueStructureItem : MonoBehaviour
             rankPoint.text = strDefault;
         }
 
-        // Tiers below the player's get the passed background, their own tier the current one.
-        passBgObj.SetActive(league < currentLeagueArea);
-        currentBgObj.SetActive(league == currentLeagueArea);
-        title.color = (league == currentLeagueArea) ? currentTitleColor : Color.white;
-        rankPoint.color = (league < currentLeagueArea) ? Color.white : passRpColor;
+        // Tiers below the player's get the passed background, their own tier the current one. Each
+        // tier groups 5 leagues, so a row starting at league 6 is tier 2.
+        var tier = (int)System.Math.Ceiling((double)league / (double)5);
+        passBgObj.SetActive(tier < currentLeagueArea);
+        currentBgObj.SetActive(tier == currentLeagueArea);
+        title.color = (tier == currentLeagueArea) ? currentTitleColor : Color.white;
+        rankPoint.color = (tier < currentLeagueArea) ? Color.white : passRpColor;
     }
 }

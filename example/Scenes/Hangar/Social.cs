@@ -30,7 +30,7 @@ public static partial class HangarScene
         for (int i = 0; i < rows.Length; i++)
         {
             rows[i] = SceneKit.Make<LeagueStructureItem>("Tier" + (i + 1), table.transform);
-            SceneKit.Set(rows[i], "league", i + 1);
+            SceneKit.Set(rows[i], "league", 1 + 5 * i);
         }
         SceneKit.Set(table, "items", rows);
 
