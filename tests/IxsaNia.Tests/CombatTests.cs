@@ -179,6 +179,14 @@ public class CombatTests
         Host.RunSeconds(2f);
         Assert.True(Turn(heading, player.transform.eulerAngles.y) > 30f);
         Assert.True(Vector3.Angle(Camera.main.transform.right, movement.MoveDirection) < 1f);
+
+        // Standing on the ground while touching another collider keeps it grounded; leaving the ground clears it.
+        var ground = GameObject.Find("Ground").GetComponent<Collider>();
+        movement.gameObject.SendMessage("OnTriggerStay", ground);
+        movement.gameObject.SendMessage("OnTriggerStay", Part(player).GetComponent<Collider>());
+        Assert.True(movement.IsGrounded);
+        movement.gameObject.SendMessage("OnTriggerExit", ground);
+        Assert.False(movement.IsGrounded);
         Assert.Empty(Host.Errors);
     }
 
@@ -203,6 +211,15 @@ public class CombatTests
         Assert.True(hull - Hull(enemy) >= part.MaxHitPoint - part.HitPoint.Value);
         Assert.True(Gun(player, "1x1Rifle").CurrentAmmo < 30);
         Assert.Equal(5, Gun(player, "3x1Sniper").CurrentAmmo);
+
+        // With the target out of sight the camera tilt eases back to level.
+        var aim = player.GetComponentInChildren<ExobotAimControl>();
+        var camera = SceneKit.Get<CameraController>(aim, "cameraCtrl");
+        enemy.transform.position = player.transform.position - player.transform.forward * 300f;
+        camera.RotationTilt = Quaternion.Euler(-20f, 0f, 0f);
+        Host.RunSeconds(2.5f);
+        Assert.Null(aim.Target);
+        Assert.True(Vector3.Angle(camera.RotationTilt * Vector3.forward, Vector3.forward) < 5f);
         Assert.Empty(Host.Errors);
     }
 

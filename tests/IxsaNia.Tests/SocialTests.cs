@@ -1,5 +1,6 @@
 using System.Linq;
 using GameSparks.Core;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -65,6 +66,19 @@ public class SocialTests
 
         Click(profile, "backBtn");
         Assert.Same(board.gameObject, UIController.Instance.GetCurrentScreenObj());
+
+        // With four mechs the preview pans: each drag moves the camera along the row.
+        var mech = @"{""DataId"": 1, ""JsonData"": ""{\""PlayerPartId\"":7001,\""Level\"":1}"", ""attachments"": []}";
+        GameSparksServer.Handle("GetPlayerProfile", request => GameSparksServer.Parse(@"{""scriptData"": {""name"": ""Nova"", ""level"": 9, ""league"": 6,
+            ""mechs"": [" + string.Join(",", Enumerable.Repeat(mech, 4)) + "]}}"));
+        Click(rows[0], "infoBtn");
+        var camera = SceneKit.Get<Transform>(profile, "cameraTransform");
+        EventSystem.Drag(profile.gameObject, new Vector2(300f, 300f), new Vector2(420f, 300f));
+        Host.RunSeconds(1f);
+        float x = camera.position.x;
+        EventSystem.Drag(profile.gameObject, new Vector2(300f, 300f), new Vector2(420f, 300f));
+        Host.RunSeconds(1f);
+        Assert.True(camera.position.x < x - 5f);
         Assert.Empty(Host.Errors);
     }
 
@@ -88,6 +102,19 @@ public class SocialTests
         Assert.False(table.gameObject.activeInHierarchy);
         Assert.Same(board.gameObject, UIController.Instance.GetCurrentScreenObj());
         Assert.Empty(Host.Errors);
+
+        // A player in league 7 is in the second tier: the first row is passed and the second is current.
+        Game.Start();
+        var account = JObject.Parse(System.IO.File.ReadAllText(Game.AccountPath));
+        account["AccountDetails"]["scriptData"]["league"] = 7;
+        GameSparksServer.Handle("AccountDetails", request => GameSparksServer.Parse(account["AccountDetails"].ToString()));
+        Host.RunUntil(Game.LoginButtonShown, 600);
+        Game.SignInAsGuest();
+        Assert.True(Host.RunUntil(Game.LobbyShown, 3000));
+        Click(OpenLeaderboard(Board), "leagueStructBtn");
+        tiers = SceneKit.Get<LeagueStructureItem[]>(UIController.Instance.LeagueStructureView, "items");
+        Assert.Equal(new[] { true, false, false, false }, tiers.Select(t => Field(t, "passBgObj").activeSelf));
+        Assert.Equal(new[] { false, true, false, false }, tiers.Select(t => Field(t, "currentBgObj").activeSelf));
     }
 
     [Fact]
