@@ -13,7 +13,7 @@ using Xunit;
 public class ShopRewardsTests
 {
     /// <summary>Starts to the lobby with the account's answers, edited first (a key's answer as a JObject).</summary>
-    static void StartToLobby(Action<JObject> edit = null)
+    public static void StartToLobby(Action<JObject> edit = null)
     {
         Game.Start();
         var account = JObject.Parse(File.ReadAllText(Game.AccountPath));

@@ -1,6 +1,5 @@
 using System.Linq;
 using GameSparks.Core;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -104,13 +103,7 @@ public class SocialTests
         Assert.Empty(Host.Errors);
 
         // A player in league 7 is in the second tier: the first row is passed and the second is current.
-        Game.Start();
-        var account = JObject.Parse(System.IO.File.ReadAllText(Game.AccountPath));
-        account["AccountDetails"]["scriptData"]["league"] = 7;
-        GameSparksServer.Handle("AccountDetails", request => GameSparksServer.Parse(account["AccountDetails"].ToString()));
-        Host.RunUntil(Game.LoginButtonShown, 600);
-        Game.SignInAsGuest();
-        Assert.True(Host.RunUntil(Game.LobbyShown, 3000));
+        ShopRewardsTests.StartToLobby(account => account["AccountDetails"]["scriptData"]["league"] = 7);
         Click(OpenLeaderboard(Board), "leagueStructBtn");
         tiers = SceneKit.Get<LeagueStructureItem[]>(UIController.Instance.LeagueStructureView, "items");
         Assert.Equal(new[] { true, false, false, false }, tiers.Select(t => Field(t, "passBgObj").activeSelf));
